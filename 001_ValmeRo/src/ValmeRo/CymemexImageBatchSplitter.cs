@@ -1,0 +1,932 @@
+using System;
+using System.IO;
+using System.Collections.Generic;
+using System.Drawing;
+
+using Vintasoft.Barcode;
+using PdfSharp;
+using PdfSharp.Drawing;
+using PdfSharp.Pdf;
+using PdfSharp.Pdf.IO;
+using PdfSharp.Pdf.Advanced;
+using System.Text.RegularExpressions;
+using NLog;
+using ImageMagick;
+using Vintasoft.Imaging;
+using Vintasoft.Imaging.Codecs.ImageFiles.Tiff;
+using System.Management;
+
+namespace ValmeRo
+{
+/// <summary>
+/// Objektum, amely egy kapott PDF dokumentumban végigkeres az oldalakon, hogy talál-e logót
+/// Logo megtalálása után külön pdf-ekbe menti a logo közti anyagot, nevük lesz a megtalált logok kódja
+/// </summary>
+internal class CymemexImageBatchSplitter
+{
+    public class Lapok
+    {
+        public int oldalszamtol { get; set; }
+        public int oldalszamig { get; set; }
+        public string vonalkod { get; set; }
+        public string tmpnev { get; set; }
+
+        public string igazinev { get; set; }
+    }
+
+    // Eredeti változók
+    private readonly string _sourcepdffile; // bemenő PDF állomány, ez a watchpath-tól is függ
+    private string _targetfolder;           // kimeneti mappa
+    private string _errorfolder;            // hibás mappa
+    private string _processedfolder;        // feldolgozott mappa
+    private string _ocrinput;               // OCR input mappa
+    private string elo;                     // vonalkód kezdete
+    private string _watchpath;              // figyelt mappa
+
+    // Új változók
+    private string _varakozokepekmappa;       // WatchFolder-ben levő átadott mappa ahova rakja a köztes fájlokat
+    private bool _kellocr;                    // Kell e OCR? ha nem akkor mehet egyből oda
+    private bool _licencokes;                 // Ha lejárt (tehát hibásak voltak a kulcsok), akkor false lesz
+    private bool _tif2pdf;                    // Ha tif-ből lesz pdf (igen elfogadható a jelenlegi állapotban). Ha pdf-ből lett tif a külső, akkor ez nem érvényesül
+    private string erruz = "";
+
+    // Log objektum
+    private readonly NLog.Logger _lokallog;
+
+    //Belépéskor lesz feltöltve a meghívás módja
+    // Ezzel lehet ellenőrizni, hogy nem kell e megszakítani az OCR folyamatot
+    private CymemexTaskControl _allni;
+
+    private const string msgnonlic = "Made with Cymemex Document and Data Capture software evaluation version. For more information visit www.docvendor.example";
+
+    private int _filedelnap;
+
+    private string _tmpext = ".ocuproc";
+    private string _tmpsub = "~~~proctmp~~~";
+    //
+    // Objektum indításakor ezzel lehet meghívni
+    //
+    public CymemexImageBatchSplitter(string _filename, string watchpth, string _outfolder, string _errfolder, string _procfolder,
+        NLog.Logger logparam,
+        CymemexTaskControl _controll,
+        string _elotag,
+        bool ocrkell, string ocrmappabe, 
+        int filedelnap,
+        bool licencokes,
+        bool tiftopdf,
+        string varmap
+        )
+    {
+        _sourcepdffile = _filename;     // PDF dokumentum bemenő állománynévvel
+        _watchpath = watchpth;          // Figyelt mappa útvonala
+        _targetfolder = _outfolder;     // Kimeneti mappa
+        _errorfolder = _errfolder;      // Hibás mappa
+        _processedfolder = _procfolder; // Feldolgozott mappa
+        _lokallog = logparam;           // Log objektum
+        _allni = _controll;             // Vezérlő változó
+        elo = _elotag;                  // Logo minta elején található (kötelező)
+
+        // Új változók
+        _kellocr = ocrkell;
+        _ocrinput = ocrmappabe;
+        _filedelnap = filedelnap;
+        _licencokes = licencokes;
+        _tif2pdf = tiftopdf;
+        _varakozokepekmappa = varmap;
+    }
+
+    //
+    // Fő függvény
+    //
+    public void ProcessPdf()
+    {
+        try
+            {
+            go();
+            }
+        catch (Exception ex)
+            {
+            _lokallog.Error(ex.Message + " Source: " + ex.Source);
+
+            }
+
+    }
+
+    private void go()
+    {
+        int i, j, k;
+
+        PdfDocument inputDocument = null;   // input pdf to be processed
+        PdfDocument vadalap = null;         // Szabványos pdf ahova a legyártott lap kerül
+        string kovkuckoner = "";             // Output file név
+        string fff = "";
+        string hova = "";                                                           // Ezek a temp fájlok aminekt emozgatjuk munka/temp ellenőrző vagy közvetlenül, az ocr outputba
+        string _processedFullName;
+        string _tmpFullName;
+        string _workFullName;
+
+        List<Lapok> szeptos;
+        TiffFile tif2=null,tif3;
+
+        bool oki = true;
+
+        ImageMagick.MagickImageCollection magiccollectio;
+        bool kkokkomenjvegallomas = true;
+
+        if (_lokallog != null)
+            {
+            _lokallog.Info("Start processing. File: {0}", Path.GetFileName(_sourcepdffile));
+            }
+
+        // Only the last of these five results is kept; each call is made for its effect on the
+        // named folder, and the value is replaced again before use.
+        _processedFullName = CymemexCommonUtils.FolderConversion(_sourcepdffile, _watchpath, _targetfolder);
+        _processedFullName = CymemexCommonUtils.FolderConversion(_sourcepdffile, _watchpath, _ocrinput);
+        _processedFullName = CymemexCommonUtils.FolderConversion(_sourcepdffile, _watchpath, _errorfolder);
+        _processedFullName = CymemexCommonUtils.FolderConversion(_sourcepdffile, _watchpath, _processedfolder);
+        _processedFullName = CymemexCommonUtils.FolderConversion(_sourcepdffile, _watchpath, _varakozokepekmappa);
+
+        // Archiving happens before the rename below, while the file still has its own name and
+        // extension.
+        ArchiveHandler(_sourcepdffile, _filedelnap, _lokallog);
+
+        // Renaming to the temporary extension marks the file as in progress; if the rename fails,
+        // processing stops and the file is left in place.
+        _processedFullName = Path.ChangeExtension(_sourcepdffile, _tmpext);
+        try
+            {
+            File.Move(_sourcepdffile,_processedFullName);
+            }
+        catch (Exception exx)
+            {
+            _lokallog.Error("Unable to start file processing: " + _sourcepdffile + "  (" + exx.Message + ")");
+            oki = false;
+            }
+        if (!oki) 
+            {
+                return;
+            }
+
+        try
+            {
+            // This is the same name the source was just renamed to, and it is what later gets
+            // moved to the processed or error folder.
+            _tmpFullName = Path.ChangeExtension(_sourcepdffile, _tmpext);
+            }
+        catch (Exception ubd)
+            {
+            _tmpFullName = "";
+            }
+        
+        // 2020.10.11-től visszatér a baromira jól bevált köztes fájlok gyártásával
+        // csak más mappába gyártjuk le (watchpath helyett, amiből jött)
+        _workFullName = CymemexCommonUtils.FolderConversion(_sourcepdffile, _watchpath, _varakozokepekmappa) + Path.GetFileName(_sourcepdffile);
+        try
+            {
+            File.Copy(_tmpFullName, _workFullName);
+            }
+        catch (Exception ahbz)
+            {
+            _lokallog.Error("Temporary file creation error: " + _workFullName + "  (" + ahbz.Message + ")");
+            }
+
+
+        erruz = "";
+
+        // The comparison is exact and case-sensitive, so any extension other than ".pdf" takes the
+        // TIFF path.
+        kkokkomenjvegallomas = System.IO.Path.GetExtension(_sourcepdffile) == ".pdf" ? true : false;    // Itt dől el, hogy iteráljuk a PDF-et vagy a TIFF-et!
+
+        szeptos = new List<Lapok>();
+        // 03.1. Bemenő fájl megnyitása
+        // A külsõ DLL-bõl meghívja az inputDocument PdfDocument változóba a PDF-et
+        inputDocument = null;
+        tif2 = null;
+        if (kkokkomenjvegallomas)
+            {
+
+            try
+                {
+                inputDocument = null;
+                // Import mode is required so that pages can be added to another PdfDocument below.
+                inputDocument = PdfReader.Open(Path.Combine(new string[] { _workFullName }), PdfDocumentOpenMode.Import);
+                }
+            catch (Exception errr)
+                {
+                erruz = errr.Message;
+                inputDocument = null;
+                }
+            }
+        else
+            {
+            try
+                {
+                tif2 = new TiffFile(_workFullName);
+                }
+            catch (Exception errr)
+                {
+                erruz = errr.Message;
+                tif2 = null;
+                }
+            }
+
+        if (inputDocument != null || tif2 != null )
+        {
+            int ii = 0;
+
+            if (kkokkomenjvegallomas)
+                {
+                try
+                    {
+                    k = inputDocument.PageCount;
+                    }
+                catch (Exception tret)
+                    {
+                    // A page count of zero skips the scan, leaving no barcodes, so the file goes
+                    // to the error folder.
+                    k = 0;
+                    if (_lokallog != null)
+                        {
+                        _lokallog.Error("Unknown pdf format: {0}", _sourcepdffile);
+                        }
+                    }
+                }
+            else
+                {
+                k = tif2.Pages.Count;
+                }
+
+            // Each page is scanned in order; the first barcode page opens the first part, so pages
+            // before it belong to no part.
+            for (int g = 0; g < k; g++)
+            {
+                if (g != 0) {
+                    // If page 0 carries no matching barcode the scan stops at page 1, so a batch
+                    // must start with a barcode page or it goes to the error folder.
+                    if (g > 0 && szeptos.Count == 0) break;	
+                }
+
+                if ( kkokkomenjvegallomas )
+                {
+                    PdfDictionary pg = (PdfDictionary)inputDocument.Pages[g];
+                    PdfDictionary resources = pg.Elements.GetDictionary("/Resources");
+
+                // Végigmegy az xobject elementek közt
+                if (resources != null)
+                    {
+                    PdfDictionary xObjects = resources.Elements.GetDictionary("/XObject");
+                    if (xObjects != null)
+                        {
+                        // Only image XObjects with a DCT (JPEG) filter are read; a page whose
+                        // first matching image has a barcode is added once for each such image
+                        // that matches.
+                        foreach (PdfItem item in xObjects.Elements.Values)
+                            {
+                            PdfReference reference = item as PdfReference;
+                            if (reference != null)
+                                {
+                                PdfDictionary xObject = reference.Value as PdfDictionary;
+                                if (xObject != null && xObject.Elements.GetString("/Subtype") == "/Image")
+                                    {
+                                    fff = ExportImage(xObject, ref ii, elo,_lokallog);
+                                    if (fff.Length != 0)
+                                        {
+                                        CymemexCommonUtils.langsambitte(_licencokes);
+                                        szeptos.Add(new Lapok() { oldalszamtol = g, vonalkod = fff, oldalszamig = -1});
+                                        }
+                                    }
+                                }
+                            if((_allni.megkellallni()))
+                                {
+                                break;
+                                }
+                            }
+                        }
+                    }
+                resources = null;
+                }
+                else
+                {
+                    // TIFF change
+                    System.Drawing.Image img = tif2.Pages[g].GetImage().GetAsBitmap();
+                    fff = oldalolvas(img, elo, _lokallog);
+                    if (fff.Length != 0)
+                        {
+                        CymemexCommonUtils.langsambitte(_licencokes);
+                        szeptos.Add(new Lapok() { oldalszamtol = g, vonalkod = fff, oldalszamig = -1 });
+                        }
+                        if ((_allni.megkellallni()))
+                        {
+                            break;
+                        }
+                    img.Dispose();
+                }
+
+                if ((_allni.megkellallni()))
+                    {
+                    break;
+                    }
+
+            }
+
+            // Logok megtalálva
+            if (!_allni.megkellallni() && szeptos.Count > 0)
+            {
+                if (_lokallog != null)
+                    {
+                    _lokallog.Info("Barcodes found. File: {0}  Barcodes: {1} pcs", Path.GetFileName(_sourcepdffile), szeptos.Count);
+                    }
+
+                for (i = 1; i < szeptos.Count; i++)
+                {
+                    // Each part ends one page before the next barcode page. Example: barcodes on
+                    // pages 0, 3 and 7 of 10 give parts 0-2, 3-6 and 7-9.
+                    szeptos[i - 1].oldalszamig = szeptos[i].oldalszamtol - 1;
+                }
+                // The last part always runs to the final page, k - 1.
+                szeptos[szeptos.Count - 1].oldalszamig = k - 1;
+
+                for (i = 0; i < szeptos.Count; i++)
+                {
+
+                    string ext2 = ".pdf";
+                    // TIFF input stays TIFF unless conversion to PDF is asked for; PDF input
+                    // always yields PDF.
+                    if (!kkokkomenjvegallomas && !_tif2pdf)
+                        ext2 = ".tif";
+
+                    if (_kellocr)
+                    {
+                        // The output name is the barcode value itself, so two parts with the same
+                        // barcode get the same target name.
+                        kovkuckoner = Path.Combine(CymemexCommonUtils.FolderConversion(_sourcepdffile, _watchpath, _ocrinput), szeptos[i].vonalkod + ext2);
+                    }
+                    else
+                    {
+                        hova = CymemexCommonUtils.FolderConversion(_sourcepdffile, _watchpath, _targetfolder);
+                        kovkuckoner = Path.Combine(hova, szeptos[i].vonalkod + ext2);
+                    }
+
+                    vadalap = new PdfDocument();
+                    magiccollectio = new ImageMagick.MagickImageCollection();
+                    tif3 = null;
+                    if (!kkokkomenjvegallomas && !_tif2pdf)
+                    {
+                        tif3 = new TiffFile();
+                        // The compression for every part is chosen from the pixel format of the
+                        // first input page: bilevel pages get CCITT Group 4, all others JPEG at
+                        // quality 75.
+                        if (tif2.Pages[0].GetImage().PixelFormat == Vintasoft.Imaging.PixelFormat.Indexed1)
+                        {
+                            tif3.Pages.EncoderSettings.Compression = Vintasoft.Imaging.Codecs.ImageFiles.Tiff.TiffCompression.CcittGroup4;
+                        }
+                        else
+                        {
+                            tif3.Pages.EncoderSettings.Compression = Vintasoft.Imaging.Codecs.ImageFiles.Tiff.TiffCompression.Jpeg;
+                            tif3.Pages.EncoderSettings.JpegQuality = 75;
+                        }
+                    }
+
+                    if (kkokkomenjvegallomas)
+                    {
+                        // Version 14 means PDF 1.4 in PDFsharp.
+                        vadalap.Version = 14;
+                        vadalap.Info.Title = Path.GetFileName(_sourcepdffile);
+                        vadalap.Info.Keywords = szeptos[i].vonalkod;
+                        vadalap.Info.Subject = szeptos[i].vonalkod;
+                        vadalap.Info.Creator = "Cymemex - www.docvendor.example";
+                        vadalap.Info.Author = "Cymemex " + DateTime.Now.ToString();
+                    }
+
+                    // A beolvasott inputDocument PDF-böl kimásoljunk minden oldalt
+                    for (j = szeptos[i].oldalszamtol; j <= szeptos[i].oldalszamig; j++)
+                    {
+                        CymemexCommonUtils.langsambitte(_licencokes);
+                        if (kkokkomenjvegallomas)
+                            {
+                            PdfPage ld = vadalap.AddPage(inputDocument.Pages[j]);
+                        }
+                        else
+                        {
+                            Bitmap iii = tif2.Pages[j].GetImage().GetAsBitmap();
+                            Bitmap hh = iii;
+
+                            if (_tif2pdf)
+                            {
+                                magiccollectio.Add(new ImageMagick.MagickImage(new ImageMagick.MagickFactory().Image.Create<byte>(hh)));
+                                magiccollectio[magiccollectio.Count - 1].Format = ImageMagick.MagickFormat.Pdf;
+                                magiccollectio[magiccollectio.Count - 1].Quality = 75;
+                                magiccollectio[magiccollectio.Count - 1].Settings.Compression = ImageMagick.CompressionMethod.JPEG;
+                            }
+                            else
+                            {
+                                MemoryStream ms = new MemoryStream();
+                                hh.Save(ms, System.Drawing.Imaging.ImageFormat.Bmp);
+                                ms.Position = 0;
+                                tif3.Pages.Add(new Vintasoft.Imaging.VintasoftImage(ms, false));
+                                ms.Dispose();
+                            }
+                            hh.Dispose();
+                        }
+                    }
+
+                    // Parts are first written to a temporary subfolder under the waiting-images
+                    // folder and only moved to their final names after every part has been built.
+                    hova = Path.Combine(_varakozokepekmappa, this._tmpsub);
+                    if (!Directory.Exists(hova))
+                    {
+                        try
+                        {
+                            Directory.CreateDirectory(hova);
+                        }
+                        catch (Exception ahbz)
+                        {
+                        }
+                    }
+                    // A temp file name gives each part a unique name; only its file name is kept
+                    // and the extension is replaced.
+                    hova = Path.Combine(hova, Path.GetFileName(Path.GetTempFileName()));
+                    if (!kkokkomenjvegallomas && !_tif2pdf)
+                        {
+                        hova = Path.ChangeExtension(hova, ".tif");
+                        }
+                    else
+                        {
+                        hova = Path.ChangeExtension(hova, ".pdf");
+                        }
+
+                    szeptos[i].tmpnev = hova;
+                    szeptos[i].igazinev = kovkuckoner;
+                    try
+                    {
+                        vadalap.Options.NoCompression = false;
+                        vadalap.Options.CompressContentStreams = true;
+                    }
+                    catch (Exception ha)
+                    {
+                    }
+                    if (kkokkomenjvegallomas)
+                        {
+                        try
+                            {
+                                vadalap.Save(hova);
+                                }
+                        catch (Exception str)
+                            {
+                            if (_lokallog != null)
+                                {
+                                    _lokallog.Error("Temporary saving (PS) error. File: {0} (Message: {1})", hova, str.ToString());
+                                }
+                            }
+                        }
+                    else if (_tif2pdf)
+                        {
+                        MemoryStream ms10 = new MemoryStream();
+                        magiccollectio.Write(ms10);
+                        PdfDocument inputDocument2 = PdfReader.Open(ms10);
+                        inputDocument2.Version = 14;
+                        inputDocument2.Info.Title = Path.GetFileName(_sourcepdffile);
+                        inputDocument2.Info.Keywords = szeptos[i].vonalkod;
+                        inputDocument2.Info.Subject = szeptos[i].vonalkod;
+                        inputDocument2.Info.Creator = "Cymemex - www.docvendor.example";
+                        inputDocument2.Info.Author = "Cymemex " + DateTime.Now.ToString();
+                        try
+                            {
+                            inputDocument2.Save(hova);
+                                }
+                        catch (Exception str)
+                            {
+                            if (_lokallog != null)
+                                {
+                                    _lokallog.Error("Temporary saving (IM) error. File: {0} (Message: {1})", hova, str.ToString());
+                                }
+                            }
+                        ms10.Dispose();
+                        inputDocument2.Close();
+                        inputDocument2.Dispose();
+                        }
+                    else
+                        {
+                        // An empty TIFF cannot be saved, so nothing is written when no pages were
+                        // added.
+                        if (tif3.Pages.Count > 0)
+                            {
+                            tif3.Save(hova);
+                            }
+                        }
+                    if (!kkokkomenjvegallomas && !_tif2pdf)
+                        {
+                            try
+                                {
+                                tif3.Dispose();
+                                }
+                            catch (Exception ahbfz)
+                                {
+                                }
+                        }
+
+                    vadalap.Dispose();
+                    magiccollectio.Dispose();
+                    // Waiting for finalizers releases image and stream resources between parts of
+                    // large batches.
+                    GC.WaitForPendingFinalizers();
+                    if ((_allni.megkellallni()))
+                    {
+                        break;
+                    }
+                }
+            }
+        }
+
+        // When a stop is requested, the temporary parts are deleted and the renamed source is left
+        // where it is.
+        if (!_allni.megkellallni())
+            {
+            if (inputDocument != null || tif2 != null)
+                {
+                try
+                    {
+                    inputDocument.Dispose();
+                    }
+                catch (Exception br)
+                    {
+                    }
+                try
+                    {
+                    tif2.Dispose();
+                    }
+                catch (Exception br)
+                    {
+                    }
+
+                if (szeptos.Count > 0)
+                    {
+
+                    for (i = 0; i < szeptos.Count; i++)
+                        {
+                        fff = szeptos[i].igazinev;
+                        string celmappa = _kellocr
+                            ? CymemexCommonUtils.FolderConversion(_sourcepdffile, _watchpath, _ocrinput)
+                            : CymemexCommonUtils.FolderConversion(_sourcepdffile, _watchpath, _targetfolder);
+
+                        try
+                            {
+                            // The barcode text becomes part of the path, so a value with
+                            // separators or ".." could point outside the destination folder; such
+                            // parts are refused.
+                            if (!MappanBelul(celmappa, fff))
+                                {
+                                throw new IOException("Destination file name is not inside the destination folder: " + fff);
+                                }
+                            // An existing file with the same name is replaced.
+                            File.Delete(fff);
+                            File.Move(szeptos[i].tmpnev, fff);
+                            // Each saved part is also archived next to its destination.
+                            ArchiveHandler(fff, _filedelnap, _lokallog);
+                            if (_lokallog != null)
+                                {
+                                _lokallog.Info("Successful save. File: {0}", fff);
+                                }
+                            }
+                        catch (Exception emssn)
+                            {
+                            if (_lokallog != null)
+                                {
+                                _lokallog.Error("Unsuccessful save. Source file: {0} Destination file: {1} (Message: {2})", szeptos[i].tmpnev, fff, emssn.ToString());
+                                }
+                            }
+
+                        }
+                    _processedFullName = CymemexCommonUtils.FolderConversion(_sourcepdffile, _watchpath, _processedfolder);
+                    try
+                        {
+                        File.Delete(Path.Combine(_processedFullName, Path.GetFileName(_sourcepdffile)));
+                        }
+                    catch (Exception sfsdiz)
+                        {
+                        }
+                    try
+                        {
+                        File.Move(_tmpFullName, Path.Combine(_processedFullName, Path.GetFileName(_sourcepdffile)));
+                        if (_lokallog != null)
+                            {
+                            _lokallog.Info("Moving to processed folder. File: {0} Folder: {1}", Path.GetFileName(_sourcepdffile), _processedFullName);
+                            }
+                        }
+                    catch (Exception dddfz)
+                        {
+                        if (_lokallog != null)
+                            {
+                            _lokallog.Error("Moving did not succeed into processed folder. File: {0} Folder: {1} (Message: {2})", _sourcepdffile, _processedFullName, dddfz.ToString());
+                            }
+                        }
+
+                    }
+                else
+                    {
+                    _processedFullName = CymemexCommonUtils.FolderConversion(_sourcepdffile, _watchpath, _errorfolder);
+                    try
+                        {
+                        File.Delete(Path.Combine(_processedFullName, Path.GetFileName(_sourcepdffile)));
+                        }
+                    catch (Exception sfsdiz)
+                        {
+                        }
+                    try
+                        {
+                        File.Move(_tmpFullName, Path.Combine(_processedFullName, Path.GetFileName(_sourcepdffile)));
+                        if (_lokallog != null)
+                            {
+                            _lokallog.Error("There is no matching barcode. Moving to exception folder. File: {0} Folder: {1}", Path.GetFileName(_sourcepdffile), _processedFullName);
+                            }
+                        }
+                    catch (Exception dddfz)
+                        {
+                        if (_lokallog != null)
+                            {
+                            _lokallog.Error("There is no matching barcode. Moving did not succeed into exception folder. File: {0} Folder: {1} (Message: {2})", _sourcepdffile, _processedFullName, dddfz.ToString());
+                            }
+                        }
+                    }
+                }
+            else
+                {
+                // Nem sikerült megnyitni
+                _processedFullName = CymemexCommonUtils.FolderConversion(_sourcepdffile, _watchpath, _errorfolder);
+                try
+                {
+                    File.Delete(Path.Combine(_processedFullName, Path.GetFileName(_sourcepdffile)));
+                }
+                catch (Exception sfsdiz)
+                {
+                }
+                try
+                {
+                    File.Move(_tmpFullName, Path.Combine(_processedFullName, Path.GetFileName(_sourcepdffile)));
+                    if (_lokallog != null)
+                    {
+                        _lokallog.Error("Opening unsuccessful. Moving to exception folder. File: {0} Folder: {1}", Path.GetFileName(_sourcepdffile), _processedFullName);
+                    }
+                }
+                catch (Exception dddfz)
+                {
+                    if (_lokallog != null)
+                    {
+                        _lokallog.Error("Opening unsuccessful. Moving did not succeed into exception folder. File: {0} Folder: {1} (Message: {2})", _sourcepdffile, _processedFullName, dddfz.ToString());
+                    }
+                }
+                }
+            }
+        else
+            {
+
+            if (inputDocument != null || tif2 != null)
+            {
+                try
+                {
+                    inputDocument.Dispose();
+                }
+                catch (Exception br)
+                {
+                }
+                try
+                {
+                    tif2.Dispose();
+                }
+                catch (Exception br)
+                {
+                }
+            }
+
+            for (i = 0; i < szeptos.Count; i++)
+            {
+                try
+                {
+                    File.Delete(szeptos[i].tmpnev);
+                }
+                catch (Exception cxn)
+                {
+                }
+            }
+
+
+            }
+        // Temp file kukázás
+        if (File.Exists(_workFullName))
+        {
+            try
+            {
+                File.Delete(_workFullName);
+            }
+            catch (Exception cuc)
+            {
+                if (_lokallog != null)
+                {
+                    _lokallog.Error("Unable to delete temporary file: {0}", _workFullName);
+                }
+            }
+        }
+
+        if (_lokallog != null)
+            {
+            _lokallog.Info("Processing finished. File: {0}", _sourcepdffile);
+            }
+        // Old archived entries in the processed and error folders are pruned by file age on every
+        // run.
+        CymemexCommonUtils.DeleteHandler(Path.Combine(_processedfolder, "8A1A74201D6A.txt"), _filedelnap, _lokallog);
+        CymemexCommonUtils.DeleteHandler(Path.Combine(_errorfolder, "8A1A74201D6A.txt"), _filedelnap, _lokallog);
+    }
+
+    // https://stackoverflow.com/a/5843618
+    private static string ExportImage(PdfDictionary image, ref int count, string _elo, NLog.Logger napl)
+    {
+        // Starts empty so that a page with no usable image returns "", which means no barcode.
+        string filename = ""; // nehogy ures return value
+        string filter = "";
+        PdfArray classicFilter = null;
+
+        try
+        {
+            filter = image.Elements.GetName("/Filter");
+        }
+        catch (Exception ehbe)
+        {
+            filter = "";
+        }
+
+        try
+        {
+            classicFilter = image.Elements.GetArray("/Filter");
+        }
+        catch (Exception er)
+        {
+            classicFilter = null;
+        }
+
+        // A single filter name is checked first; a filter array is searched for DCTDecode. Flate
+        // and BZip2 images are not read.
+        if(filter.Length != 0)
+        { 
+        switch (filter)
+        {
+            case "/FlateDecode":
+                break;
+            case "/BZip2Decode":
+                break;
+            case "/DCTDecode":
+                filename = ExportJpegImage(image, ref count, _elo, napl);
+                break;
+         }
+        }
+        else if (classicFilter != null)
+        {
+            for(int hh=0; hh< classicFilter.Elements.Items.Length; hh++)
+            {
+                if(classicFilter.Elements.Items.GetValue(hh).ToString().Equals("/DCTDecode"))
+                {
+                        filename = ExportJpegImage(image, ref count, _elo, napl);
+                        break;
+                }
+            }
+        }
+
+        return filename;
+    }
+
+
+    // /DCTDecode
+    // https://stackoverflow.com/a/5843618
+    // https://stackoverflow.com/questions/4770884/extracting-contents-from-a-pdf-xobject-dctdecode-pdf-file
+
+    private static string ExportJpegImage(PdfDictionary image, ref int count, string _elo, NLog.Logger naplox)
+    {
+        string filename = ""; // nehogy ures return value
+
+        // The raw DCT stream is a complete JPEG, so GDI+ can decode it without running it through
+        // PDF filters.
+        byte[] stream = image.Stream.Value;
+        MemoryStream ms = new MemoryStream();
+        ms.Write(stream, 0, stream.Length);
+        Image img = Image.FromStream(ms);
+
+        filename = oldalolvas(img, _elo, naplox);
+        img.Dispose();
+        ms.Dispose();
+
+        return filename;
+    }
+
+    private static string oldalolvas(Image kep, string _elo, NLog.Logger rlog)
+    {
+
+        IBarcodeInfo[] retr_val = null;
+        int i;
+        string vk = "", nyers_vk = "";
+
+        // The prefix is trimmed, but the barcode values are not.
+        string v_elo = _elo.Trim();
+
+        BarcodeReader qrcode = new BarcodeReader();
+
+        qrcode.Settings.ScanDirection = ScanDirection.LeftToRight | ScanDirection.RightToLeft | ScanDirection.TopToBottom | ScanDirection.BottomToTop | ScanDirection.Angle45and135;
+        qrcode.Settings.ScanBarcodeTypes = BarcodeType.QR | BarcodeType.DataMatrix;
+        // Several codes per page are expected; the first one found whose value starts with the
+        // prefix is returned.
+        qrcode.Settings.ExpectedBarcodes = 5;
+
+        qrcode.Settings.AutomaticRecognition = true;
+
+        try
+        {
+            // A read failure is logged and treated as no barcode on the page.
+            retr_val = qrcode.ReadBarcodes(kep);
+                }
+        catch (Exception exar)
+            {
+            if (rlog != null)
+                {
+                    rlog.Error("ReadBarcodes exception: {0} ", exar.Message);
+                }
+            }
+
+        if (retr_val != null && retr_val.Length != 0)
+        {
+            for (i = 0; i < retr_val.Length; i++)
+            {
+                retr_val[i].ShowNonDataFlagsInValue = false;
+                nyers_vk = retr_val[i].Value;
+                if (nyers_vk.StartsWith(v_elo))
+                {
+                    vk = nyers_vk;
+                    break;
+                }
+            }
+        }
+
+        qrcode.Dispose();
+
+        return vk;
+    }
+
+    private static bool MappanBelul(string mappa, string fajl)
+    {
+        // An empty folder means the current directory. The trailing separator stops "C:\out" from
+        // matching "C:\output\x".
+        string alap = Path.GetFullPath(string.IsNullOrEmpty(mappa) ? "." : mappa);
+        if (!alap.EndsWith(Path.DirectorySeparatorChar.ToString()))
+        {
+            alap += Path.DirectorySeparatorChar;
+        }
+        string teljes = Path.GetFullPath(fajl);
+        // Windows paths are case-insensitive, so the comparison ignores case.
+        return teljes.StartsWith(alap, StringComparison.OrdinalIgnoreCase);
+    }
+
+    public static void ArchiveHandler(string fullPath, int xnap, NLog.Logger uff)
+    {
+        bool jo = true;
+
+        // Archiving only runs when the retention days are positive; zero or less disables it.
+        if (xnap > 0)
+        {
+            string kezdtelen = Path.GetFileNameWithoutExtension(fullPath);
+            string exckezd = Path.GetExtension(fullPath);
+
+            // The archive folder sits beside the file, so each watched or output folder keeps its
+            // own archive.
+            string mappa = Path.GetDirectoryName(fullPath) + "\\__archive__";
+            if (!Directory.Exists(mappa))
+            {
+                try
+                {
+                    Directory.CreateDirectory(mappa);
+                }
+                catch (Exception ahb)
+                {
+                    uff.Error("ArchiveHandler CreateDirectory: " + ahb.Message + " " + mappa);
+                }
+            }
+
+            if (Directory.Exists(mappa))
+            {
+                mappa = Path.Combine(mappa, kezdtelen + exckezd);
+                // A free name is picked, so an existing archived copy with the same name is not
+                // overwritten.
+                mappa = CymemexCommonUtils.GetNextFileName(mappa);
+                try
+                {
+                    File.Copy(fullPath, mappa);
+                }
+                catch (Exception ahbx)
+                {
+                    jo = false;
+                    uff.Error("ArchiveHandler Copy: " + ahbx.Message + " " + mappa);
+                }
+
+                // Old archive files are only cleaned after a successful copy.
+                if (jo) { CymemexCommonUtils.DeleteHandler(mappa, xnap, uff); }
+            }
+        }
+    }
+}
+}
