@@ -35,9 +35,9 @@ namespace oddcconfig2ini
                     Console.WriteLine("The config has been saved to {0}", pathini);
                 }
             }
-                // The process exit code is 0 whatever ostat holds, including after the usage
-                // message or a failed conversion.
-                return 0;
+            // A script can tell a failure by the exit code: the usage message and a failed
+            // conversion or save give a non-zero one.
+            return ostat;
         }
 
         private static int oddcConvert(string ekzepath, string szekcio, ref string inipth)
@@ -86,11 +86,10 @@ namespace oddcconfig2ini
                         {
                             if (elem.SerializeAs == SettingsSerializeAs.Xml)
                             {
-                                // Each child element of the XML value becomes one array entry;
-                                // attributes and nested structure are dropped, so only the text of
-                                // direct children is kept.
+                                // ValueXml is the <value> element; each child of the list inside it
+                                // (<ArrayOfString>) becomes one array entry.
                                 List<string> values = XDocument.Parse(elem.Value.ValueXml
-                                    .OuterXml).Root.Elements()
+                                    .InnerXml).Root.Elements()
                                     .Select(element => element.Value).ToList();
                                 shconfig[szekcio][elem.Name].StringValueArray =
                                     values.ToArray();
