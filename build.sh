@@ -13,4 +13,4 @@ dotnet build Cymemex.slnx
 
 export MONO_IOMAP=all
 xvfb-run -a mono "${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe" \
-    tests/bin/Debug/Tests.dll
+    tests/bin/Debug/Tests.dll -noshadow

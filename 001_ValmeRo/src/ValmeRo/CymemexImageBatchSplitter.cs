@@ -413,7 +413,7 @@ internal class CymemexImageBatchSplitter
 
                             if (_tif2pdf)
                             {
-                                magiccollectio.Add(new ImageMagick.MagickImage(new ImageMagick.MagickFactory().Image.Create<byte>(hh)));
+                                magiccollectio.Add(new ImageMagick.MagickImage(new ImageMagick.Factories.MagickFactory().Image.Create<byte>(hh)));
                                 magiccollectio[magiccollectio.Count - 1].Format = ImageMagick.MagickFormat.Pdf;
                                 magiccollectio[magiccollectio.Count - 1].Quality = 75;
                                 magiccollectio[magiccollectio.Count - 1].Settings.Compression = ImageMagick.CompressionMethod.JPEG;

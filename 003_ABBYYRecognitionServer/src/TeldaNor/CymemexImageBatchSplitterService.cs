@@ -718,7 +718,7 @@ namespace TeldaNor
         private void ProcessPdfStart(string _pdffile)
         {
             string _originalneve = _pdffile;
-            ValmeRo.CymemexImageBatchSplitter pcl = new ValmeRo.CymemexImageBatchSplitter( _pdffile, watchpath, celmappa, errormappa, processedmappa, OcuLog, stopkontroll, prefix, _ocrserverhivaspercben!=0, _ocrtargetfolder, _filetorlesnap, licencokes, tif2pdf, _varakozokepekmappa);
+            ValmeRo.CymemexImageBatchSplitter pcl = new ValmeRo.CymemexImageBatchSplitter( _pdffile, watchpath, celmappa, errormappa, processedmappa, OcuLog, stopkontroll, prefix, _ocrserverhivaspercben!=0, celmappa, _filetorlesnap, licencokes, tif2pdf, _varakozokepekmappa);
             if (pcl != null)
             {
                 pcl.ProcessPdf();
@@ -842,6 +842,93 @@ namespace TeldaNor
 
         public CymemexImageBatchSplitterService()
         {
+            InitializeComponent();
+            this.CanPauseAndContinue = true;
+        }
+
+        protected override void OnStart(string[] args)
+        {
+            // Magick.NET's native library must load before System.Drawing runs in this process.
+            ImageMagick.ResourceLimits.LimitMemory(new ImageMagick.Percentage(10));
+
+            OcuLog = LogManager.GetCurrentClassLogger();
+            langman = lang_en.ResourceManager;
+            stopkontroll = new CymemexTaskControl();
+            kepsor = new Queue();
+            imagelist = new List<string>();
+            _varakozokepekmappa = CymemexCommonUtils.GetServerWorkingFolder(_wishedsubfolder);
+
+            // Unlicensed, the splitter runs at its evaluation speed.
+            licinfo = null;
+            licencokes = Titok.islicenced(Assembly.GetExecutingAssembly().Location, Titok.ProductIDs.SERVICESPLITTER, true, ref licinfo);
+
+            if (!Environment.UserInteractive)
+            {
+                winlog = new EventLog("Application", ".", ServiceName);
+            }
+
+            if (!inikonfigolvas())
+            {
+                throw new InvalidOperationException("The settings file cannot be read.");
+            }
+            if (watchpath.Length == 0 || celmappa.Length == 0 || watchpath.ToLower() == celmappa.ToLower())
+            {
+                OcuLog.Error(langman.GetString("errfolder"), watchpath + " -> " + celmappa);
+                throw new InvalidOperationException("Source and target folders are not usable.");
+            }
+
+            OcuLog.Info(langman.GetString("helloworld"),
+                Assembly.GetExecutingAssembly().GetName().Version,
+                licencokes ? licinfo["productids"] : "evaluation",
+                maksztask,
+                licencokes ? licinfo["regcompany"] : "-",
+                licencokes ? licinfo["regdepartment"] : "-",
+                licencokes ? licinfo["regcity"] : "-",
+                licencokes ? licinfo["regemail"] : "-",
+                licencokes ? licinfo["created"] : "-",
+                _varakozokepekmappa,
+                celmappa + " (OEM " + _oem + ", processed: " + processedmappa + ", exception: " + errormappa + ", verification: " + manualmappa + ")",
+                watchpath + " (prefix: " + prefix + ")",
+                _OCRservernev + " (" + _ocrtargetfolder + ")",
+                ocrrtlpath);
+            OcuLog.Info(langman.GetString("started"), ServiceName);
+            if (!Environment.UserInteractive)
+            {
+                winlog.WriteEntry(langman.GetString("started"), EventLogEntryType.Information);
+            }
+
+            if (_ocrserverhivaspercben > 0)
+            {
+                try
+                {
+                    ClientObject = new ABBYYRecognitionServer.Client();
+                    ClientObject.ServerAddress = _OCRservernev;
+                    ClientObject.OnJobComplete += ClientObject_OnJobComplete;
+                    OcuLog.Info(langman.GetString("ocrsrvstarted"), _OCRservernev, _workflownev);
+                    OcuLog.Info(langman.GetString("ocroutfolder"), _OCRservernev, _ocrtargetfolder);
+                    OCRStartTimer(_ocrserverhivaspercben);
+                }
+                catch (Exception e)
+                {
+                    OcuLog.Error(langman.GetString("ocrsrvnotavailable"), _OCRservernev, e.Message);
+                }
+            }
+            else
+            {
+                OcuLog.Info(langman.GetString("ocrcalldisabled"), _OCRservernev);
+            }
+
+            NotifyStartTimer(_uzenidozitopercekben);
+            if (_uzenstartnal)
+            {
+                startleveletkuld(true);
+            }
+            StartTimer(1000);
+        }
+
+        protected override void OnContinue()
+        {
+            CymemexOnContinue();
         }
 
         protected override void OnStop()
@@ -887,6 +974,7 @@ namespace TeldaNor
             
 
 
+            OcuLog.Info(langman.GetString("stopped"), ServiceName);
             if (!Environment.UserInteractive)
             {
                 winlog.WriteEntry(langman.GetString("stopped"), EventLogEntryType.Information);
