@@ -71,20 +71,31 @@ namespace Tests
 
         public static void Pdf(string path, params Bitmap[] pages)
         {
+            Pdf(path, 1, pages);
+        }
+
+        /// <summary>
+        /// Each page holds the same JPEG image the given number of times.
+        /// </summary>
+        public static void Pdf(string path, int imagesPerPage, params Bitmap[] pages)
+        {
             using (PdfDocument pdf = new PdfDocument())
             {
                 foreach (Bitmap page in pages)
                 {
-                    MemoryStream ms = new MemoryStream();
-                    page.Save(ms, ImageFormat.Jpeg);
-                    ms.Position = 0;
-                    XImage image = XImage.FromStream(ms);
                     PdfPage pdfPage = pdf.AddPage();
-                    pdfPage.Width = XUnit.FromPoint(image.PointWidth);
-                    pdfPage.Height = XUnit.FromPoint(image.PointHeight);
-                    using (XGraphics gfx = XGraphics.FromPdfPage(pdfPage))
+                    for (int i = 0; i < imagesPerPage; i++)
                     {
-                        gfx.DrawImage(image, 0, 0, image.PointWidth, image.PointHeight);
+                        MemoryStream ms = new MemoryStream();
+                        page.Save(ms, ImageFormat.Jpeg);
+                        ms.Position = 0;
+                        XImage image = XImage.FromStream(ms);
+                        pdfPage.Width = XUnit.FromPoint(image.PointWidth);
+                        pdfPage.Height = XUnit.FromPoint(image.PointHeight);
+                        using (XGraphics gfx = XGraphics.FromPdfPage(pdfPage))
+                        {
+                            gfx.DrawImage(image, 0, 0, image.PointWidth, image.PointHeight);
+                        }
                     }
                 }
                 pdf.Save(path);

@@ -17,6 +17,7 @@ namespace Tests
         public readonly string Root;
         private readonly CymemexImageBatchSplitterService service = new CymemexImageBatchSplitterService();
         private bool started;
+        private readonly int logStart;
 
         public ServiceHost(params string[] settings)
         {
@@ -32,6 +33,7 @@ namespace Tests
             {
                 ini[s.Split('=')[0]] = s.Substring(s.IndexOf('=') + 1);
             }
+            logStart = AllLogs().Length;
             File.WriteAllLines(Path.Combine(Root, "TeldaNor.ini"),
                 new[] { "[applicationSettings]" }.Concat(ini.Select(kv => kv.Key + " = " + kv.Value)));
         }
@@ -64,16 +66,41 @@ namespace Tests
             }
         }
 
+        /// <summary>
+        /// What the service logged since this host was made.
+        /// </summary>
         public string Log()
         {
+            return AllLogs().Substring(logStart);
+        }
+
+        private static string AllLogs()
+        {
             string logs = Path.Combine(Path.GetDirectoryName(typeof(ServiceHost).Assembly.Location), "logs");
-            return string.Concat(Directory.GetFiles(logs).Select(f =>
+            if (!Directory.Exists(logs))
+            {
+                return "";
+            }
+            return string.Concat(Directory.GetFiles(logs).OrderBy(f => f).Select(f =>
             {
                 using (StreamReader r = new StreamReader(new FileStream(f, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
                 {
                     return r.ReadToEnd();
                 }
             }));
+        }
+
+        public T Field<T>(string name)
+        {
+            return (T)typeof(CymemexImageBatchSplitterService).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(service);
+        }
+
+        /// <summary>
+        /// What a timer tick of the service calls.
+        /// </summary>
+        public void Tick(string handler)
+        {
+            typeof(CymemexImageBatchSplitterService).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(service, new object[] { null, null });
         }
 
         private void Call(string name, object[] args)

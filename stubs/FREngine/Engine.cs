@@ -171,7 +171,15 @@ namespace FREngine
         {
             if (rotation == RotationTypeEnum.RT_Upsidedown)
             {
-                Image.RotateFlip(RotateFlipType.Rotate180FlipNone);
+                Bitmap turned = new Bitmap(Image.Width, Image.Height, PixelFormat.Format24bppRgb);
+                using (Graphics g = Graphics.FromImage(turned))
+                {
+                    g.TranslateTransform(Image.Width, Image.Height);
+                    g.RotateTransform(180);
+                    g.DrawImage(Image, 0, 0, Image.Width, Image.Height);
+                }
+                Image.Dispose();
+                Image = turned;
             }
         }
     }

@@ -131,7 +131,10 @@ namespace Vintasoft.Imaging
         internal static Bitmap ToRgb(Image img)
         {
             Bitmap bmp = new Bitmap(img.Width, img.Height, System.Drawing.Imaging.PixelFormat.Format24bppRgb);
-            bmp.SetResolution(img.HorizontalResolution, img.VerticalResolution);
+            if (img.HorizontalResolution > 0 && img.VerticalResolution > 0)
+            {
+                bmp.SetResolution(img.HorizontalResolution, img.VerticalResolution);
+            }
             using (Graphics g = Graphics.FromImage(bmp))
             {
                 g.DrawImage(img, 0, 0, img.Width, img.Height);
@@ -163,7 +166,7 @@ namespace Vintasoft.Imaging
                         throw new IOException("Unreadable TIFF page: " + path);
                     }
                     Bitmap bmp = new Bitmap(width, height, System.Drawing.Imaging.PixelFormat.Format24bppRgb);
-                    if (xres != null)
+                    if (xres != null && xres[0].ToFloat() > 0)
                     {
                         bmp.SetResolution(xres[0].ToFloat(), xres[0].ToFloat());
                     }
@@ -210,8 +213,8 @@ namespace Vintasoft.Imaging
                     tif.SetField(TiffTag.BITSPERSAMPLE, format == PixelFormat.Indexed1 ? 1 : 8);
                     tif.SetField(TiffTag.PLANARCONFIG, PlanarConfig.CONTIG);
                     tif.SetField(TiffTag.ROWSPERSTRIP, height);
-                    tif.SetField(TiffTag.XRESOLUTION, page.HorizontalResolution);
-                    tif.SetField(TiffTag.YRESOLUTION, page.VerticalResolution);
+                    tif.SetField(TiffTag.XRESOLUTION, page.HorizontalResolution > 0 ? page.HorizontalResolution : 96);
+                    tif.SetField(TiffTag.YRESOLUTION, page.VerticalResolution > 0 ? page.VerticalResolution : 96);
                     tif.SetField(TiffTag.RESOLUTIONUNIT, ResUnit.INCH);
                     tif.SetField(TiffTag.SUBFILETYPE, FileType.PAGE);
                     tif.SetField(TiffTag.PHOTOMETRIC, format == PixelFormat.Indexed1 ? Photometric.MINISWHITE

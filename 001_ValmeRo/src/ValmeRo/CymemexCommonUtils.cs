@@ -202,9 +202,9 @@ public static List<int> GetPageRanges(string fname)
                 {
                     i2 = -1;
                 }
-                // A range is used only when start is strictly below end. Ranges such as "5-5" or
-                // "7-3" are dropped.
-                if ((i1 != -1) && (i2 != -1) && (i1 < i2))              // mindketto const, jol van beirva, elsonak kell kisebbnek lennie
+                // A range is used only when start is not above end: "5-5" is page 5 alone, "7-3" is
+                // dropped.
+                if ((i1 != -1) && (i2 != -1) && (i1 <= i2))              // mindketto const, jol van beirva, elsonak kell kisebbnek lennie
                 {
                     for (int j = i1; j <= i2; j++)
                     {

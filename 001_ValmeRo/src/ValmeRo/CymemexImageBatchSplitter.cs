@@ -277,9 +277,8 @@ internal class CymemexImageBatchSplitter
                     PdfDictionary xObjects = resources.Elements.GetDictionary("/XObject");
                     if (xObjects != null)
                         {
-                        // Only image XObjects with a DCT (JPEG) filter are read; a page whose
-                        // first matching image has a barcode is added once for each such image
-                        // that matches.
+                        // Only image XObjects with a DCT (JPEG) filter are read; the first image
+                        // with a matching barcode starts the part, and the page is added once.
                         foreach (PdfItem item in xObjects.Elements.Values)
                             {
                             PdfReference reference = item as PdfReference;
@@ -293,6 +292,7 @@ internal class CymemexImageBatchSplitter
                                         {
                                         CymemexCommonUtils.langsambitte(_licencokes);
                                         szeptos.Add(new Lapok() { oldalszamtol = g, vonalkod = fff, oldalszamig = -1});
+                                        break;
                                         }
                                     }
                                 }

@@ -278,9 +278,9 @@ namespace ValmeRo.TableExtractor
                             }
                             else
                             {
-                                // The page limit only applies when no page list was parsed, and a
-                                // document with exactly _maxpages pages is already rejected.
-                                if (document.Pages.Count < _maxpages)
+                                // The page limit only applies when no page list was parsed; a
+                                // document of exactly _maxpages pages is still processed.
+                                if (document.Pages.Count <= _maxpages)
                                 {
                                     try
                                     {
