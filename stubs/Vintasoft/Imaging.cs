@@ -143,6 +143,24 @@ namespace Vintasoft.Imaging
         }
 
         /// <summary>
+        /// True when the image has no dark pixel.
+        /// </summary>
+        internal static bool IsBlank(Bitmap bmp)
+        {
+            for (int y = 0; y < bmp.Height; y++)
+            {
+                for (int x = 0; x < bmp.Width; x++)
+                {
+                    if (bmp.GetPixel(x, y).GetBrightness() < 0.5f)
+                    {
+                        return false;
+                    }
+                }
+            }
+            return true;
+        }
+
+        /// <summary>
         /// Every page of a TIFF file, read through a managed stream.
         /// </summary>
         internal static List<VintasoftImage> Read(string path)

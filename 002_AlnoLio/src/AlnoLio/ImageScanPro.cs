@@ -121,12 +121,11 @@ namespace AlnoLio
             if (_currentDevice.State == DeviceState.Open)
             {
                  ImageScannerProfileName f3_2 = new ImageScannerProfileName();
-                 f3_2.pth = System.IO.Path.GetDirectoryName(_scanprofilpath);
+                 f3_2.pth = _scanprofilpath + "\\";
                 if (f3_2.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                 {
                     _rets=f3_2.ProfilNeve;
-                    // FileMode.Create overwrites an existing profile with the same name without
-                    // asking.
+                    // The dialog has refused a name whose profile exists in this folder.
                     using (FileStream stream = new FileStream(_scanprofilpath+"\\"+_rets+".ocf", FileMode.Create, FileAccess.Write))
                     {
                             _currentDevice.SaveSettings(stream);

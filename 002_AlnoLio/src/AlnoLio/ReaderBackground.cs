@@ -38,14 +38,14 @@ namespace AlnoLio
         int w_x;
         int w_y;
         /// <summary>
-        /// spth gets a trailing backslash because queued names are later joined to it directly.
+        /// spth gets a trailing separator because queued names are later joined to it directly.
         /// readermode 1 queues every existing SCN*.tif at startup, mode 2 queues only those without
         /// a result .txt, and any other value queues none.
         /// </summary>
         public ReaderBackground(string spth, int readermode, int maksztaszk, int win_x, int win_y, string prfx, string testprfx)
         {
             InitializeComponent();
-            watchpath = spth + "\\";
+            watchpath = ValmeRo.CymemexSysControl.PathAddBackslash(spth);
             maksztask = maksztaszk;
             _prefixAHB = prfx;
             _testprefixAHB = testprfx;
