@@ -11,6 +11,8 @@ fi
 
 dotnet build Cymemex.slnx
 
+# Magick.NET (the service) and Windows Forms (ScanStation) cannot share a process: two test runs.
 export MONO_IOMAP=all
-xvfb-run -a mono "${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe" \
-    tests/bin/Debug/Tests.dll -noshadow
+xunit="${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe"
+mono "$xunit" tests/bin/Debug/Tests.dll -noshadow -notrait Part=ScanStation
+xvfb-run -a mono "$xunit" tests/bin/Debug/Tests.dll -noshadow -trait Part=ScanStation

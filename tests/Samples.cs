@@ -18,9 +18,13 @@ namespace Tests
     /// </summary>
     public static class Samples
     {
-        static Samples()
+        /// <summary>
+        /// Magick.NET's native library must load before System.Drawing runs in the process, as
+        /// the service does at its start. Once loaded, libgdiplus finds no fonts: the ScanStation
+        /// tests run in a process of their own.
+        /// </summary>
+        public static void LoadMagick()
         {
-            // Magick.NET's native library must load before System.Drawing runs in the process.
             ImageMagick.ResourceLimits.LimitMemory(new ImageMagick.Percentage(10));
         }
 

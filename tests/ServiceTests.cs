@@ -10,6 +10,11 @@ namespace Tests
 {
     public class ServiceTests
     {
+        public ServiceTests()
+        {
+            Samples.LoadMagick();
+        }
+
         [Fact]
         public void StartLogsItsSettingsAndStopIsLogged()
         {

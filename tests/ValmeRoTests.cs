@@ -9,6 +9,11 @@ namespace Tests
 {
     public class ValmeRoTests
     {
+        public ValmeRoTests()
+        {
+            Samples.LoadMagick();
+        }
+
         [Fact]
         public void PageRangesAreZeroBasedAndSorted()
         {

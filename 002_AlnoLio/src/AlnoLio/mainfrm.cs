@@ -59,7 +59,7 @@ namespace AlnoLio
                 cbScanner.SelectedIndex = 0;
             }
 
-            string jobsfile = Path.Combine(Application.StartupPath, _jobsfile);
+            string jobsfile = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, _jobsfile);
             using (FileStream fs = File.OpenRead(jobsfile))
             {
                 jobok = (List<Job>)new XmlSerializer(typeof(List<Job>)).Deserialize(fs);
