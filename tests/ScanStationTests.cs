@@ -253,6 +253,7 @@ namespace Tests
                 ((Job)Ui.Get<ComboBox>(f, "cbJob").SelectedItem).imagedestinationfolder = dest;
                 Ui.Answer("Release of documents", form =>
                 {
+                    Assert.Equal(4, Ui.All<ListBox>(form).Single().Items.Count);
                     Ui.Click(form, "Release new files only");
                     Assert.False(File.Exists(Path.Combine(dest, "INV0002.tif")));
                     Ui.Click(form, "Release all files");

@@ -115,7 +115,6 @@ namespace AlnoLio
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
             this.Text = "Release of documents";
             this.Load += new System.EventHandler(this.UploadData_Load);
-            this.Load += new System.EventHandler(this.UploadData_Load);
             this.ResumeLayout(false);
             this.PerformLayout();
 
