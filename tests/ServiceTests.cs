@@ -74,6 +74,19 @@ namespace Tests
         }
 
         [Fact]
+        public void TiffPartsBecomePdfsWithTifToPdf()
+        {
+            using (ServiceHost svc = new ServiceHost("TifToPdf=True"))
+            {
+                Samples.Tiff(svc["in/scan.tif"], Samples.Page("DOC012"), Samples.Page());
+                svc.Start();
+                Assert.True(Samples.WaitFor(() => File.Exists(svc["proc/scan.tif"])), svc.Log());
+                svc.Stop();
+                Assert.Equal(2, Samples.PdfPageCount(svc["out/DOC012.pdf"]));
+            }
+        }
+
+        [Fact]
         public void ExtractsTablesOrSendsToVerificationOrExceptions()
         {
             using (ServiceHost svc = new ServiceHost("OEMVersion=5311", "TableExtractionMaxPages=2"))

@@ -204,7 +204,7 @@ public static List<int> GetPageRanges(string fname)
                 }
                 // A range is used only when start is not above end: "5-5" is page 5 alone, "7-3" is
                 // dropped.
-                if ((i1 != -1) && (i2 != -1) && (i1 <= i2))              // mindketto const, jol van beirva, elsonak kell kisebbnek lennie
+                if ((i1 != -1) && (i2 != -1) && (i1 <= i2))              // mindketto const, jol van beirva, az elso nem lehet nagyobb
                 {
                     for (int j = i1; j <= i2; j++)
                     {

@@ -797,7 +797,7 @@ namespace TeldaNor
                 if (!kepsor.Contains(_file_2_lower) && !imagelist.Contains(_file_2_lower) && !CymemexCommonUtils.IsFileLocked(_file_2_lower) && File.Exists(_file_2_lower))
                 {
                     kepsor.Enqueue(_file_2_lower);
-                    OcuLog.Info(langman.GetString("addtoq"), _file_2_lower);
+                    OcuLog.Info(langman.GetString("addtoq"), _file_2_lower, kepsor.Count);
                 }
             }
 
@@ -1201,7 +1201,7 @@ namespace TeldaNor
                 {
 
                     ticket.AddImage(szoveges_pdf[i]);
-                    OcuLog.Info(langman.GetString("ocraddedimage"), szoveges_pdf[i]);
+                    OcuLog.Info(langman.GetString("ocraddedimage"), _workflownev, szoveges_pdf[i]);
                     hozzaadott++;
                     if (hozzaadott > 9)
                     {
@@ -1217,7 +1217,7 @@ namespace TeldaNor
                     {
 
                         ticket.AddImage(kepek_OCR[i]);
-                        OcuLog.Info(langman.GetString("ocraddedimage"), kepek_OCR[i]);
+                        OcuLog.Info(langman.GetString("ocraddedimage"), _workflownev, kepek_OCR[i]);
                         hozzaadott++;
                         if (hozzaadott > 9)
                         {
@@ -1283,7 +1283,7 @@ namespace TeldaNor
 
                     if (jominden == true)
                     {
-                        OcuLog.Info(langman.GetString("ocrjobstart"), job);
+                        OcuLog.Info(langman.GetString("ocrjobstart"), job, ticket.InputFiles.Count);
                         // The timer stays off while a job is running and
                         // ClientObject_OnJobComplete turns it back on, so only one OCR job is in
                         // flight at a time. If submission fails, the timer stays on and the next
