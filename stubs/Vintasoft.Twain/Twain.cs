@@ -128,7 +128,6 @@ namespace Vintasoft.Twain
 
     public class ScanFailedEventArgs : EventArgs
     {
-        public string ErrorString { get; internal set; }
     }
 
     public class Device

@@ -288,7 +288,6 @@ namespace Vintasoft.Imaging.Codecs.ImageFiles.Tiff
     {
         None,
         CcittGroup4,
-        Lzw,
         Jpeg
     }
 
@@ -357,7 +356,6 @@ namespace Vintasoft.Imaging.Codecs.ImageFiles.Tiff
             TiffCodec.Write(filename, bitmaps,
                 compression == TiffCompression.CcittGroup4 ? PixelFormat.Indexed1 : PixelFormat.Bgr24,
                 compression == TiffCompression.Jpeg ? BitMiracle.LibTiff.Classic.Compression.JPEG
-                    : compression == TiffCompression.Lzw ? BitMiracle.LibTiff.Classic.Compression.LZW
                     : BitMiracle.LibTiff.Classic.Compression.NONE,
                 Pages.EncoderSettings.JpegQuality);
             bitmaps.ForEach(b => b.Dispose());
