@@ -510,7 +510,7 @@ namespace ValmeRo.TableExtractor
                             if (hiba == OcuError.NO_Error)
                             {
                                 dirname = CymemexCommonUtils.FolderConversion(bemenetifajl, watchpathroot, processedmapparoot) + Path.GetFileName(bemenetifajl);
-                                dirname = Path.ChangeExtension(dirname, ".pdf");
+                                dirname = Path.ChangeExtension(dirname, Path.GetExtension(imagePath));
                                 try
                                 {
                                     // File.Move throws when the target exists, so an earlier
@@ -533,10 +533,10 @@ namespace ValmeRo.TableExtractor
                         }
                         else
                         {
-                            // On failure the renamed source goes to the error folder under a .pdf
+                            // On failure the renamed source goes to the error folder under its own
                             // name, replacing any file already there. No access rule is set on it.
                             dirname = CymemexCommonUtils.FolderConversion(bemenetifajl, watchpathroot, errormapparoot) + Path.GetFileName(bemenetifajl);
-                            dirname = Path.ChangeExtension(dirname, ".pdf");
+                            dirname = Path.ChangeExtension(dirname, Path.GetExtension(imagePath));
                             try
                             {
                                 _lokallog.Error("Fajl exception mappaba hiba: {0}", dirname);
