@@ -44,14 +44,14 @@ namespace Tests
         {
             using (ServiceHost svc = new ServiceHost())
             {
-                Directory.CreateDirectory(svc["in/sub"]);
-                Samples.Pdf(svc["in/sub/batch.pdf"], Samples.Page("DOC001"), Samples.Page(), Samples.Page("DOC002", BarcodeFormat.DATA_MATRIX));
+                Directory.CreateDirectory(svc["in/Dept A"]);
+                Samples.Pdf(svc["in/Dept A/ScanMixed-1.pdf"], Samples.Page("DOC001"), Samples.Page(), Samples.Page("DOC002", BarcodeFormat.DATA_MATRIX));
                 svc.Start();
-                Assert.True(Samples.WaitFor(() => File.Exists(svc["proc/sub/batch.pdf"])), svc.Log());
+                Assert.True(Samples.WaitFor(() => File.Exists(svc["proc/Dept A/ScanMixed-1.pdf"])), svc.Log());
                 svc.Stop();
-                Assert.Equal(2, Samples.PdfPageCount(svc["out/sub/DOC001.pdf"]));
-                Assert.Equal(1, Samples.PdfPageCount(svc["out/sub/DOC002.pdf"]));
-                Assert.False(File.Exists(svc["in/sub/batch.pdf"]));
+                Assert.Equal(2, Samples.PdfPageCount(svc["out/Dept A/DOC001.pdf"]));
+                Assert.Equal(1, Samples.PdfPageCount(svc["out/Dept A/DOC002.pdf"]));
+                Assert.False(File.Exists(svc["in/Dept A/ScanMixed-1.pdf"]));
             }
         }
 
@@ -95,8 +95,9 @@ namespace Tests
                 Samples.Pdf(svc["in/mixed 1-2.pdf"], Samples.Page(grid: true), Samples.Page());
                 Samples.Pdf(svc["in/nolist.pdf"], Samples.Page(grid: true), Samples.Page(grid: true));
                 Samples.Pdf(svc["in/big.pdf"], Samples.Page(), Samples.Page(), Samples.Page());
+                Samples.Tiff(svc["in/sheet 1.tif"], Samples.Page(grid: true));
                 svc.Start();
-                Assert.True(Samples.WaitFor(() => Directory.GetFiles(svc.Folder("proc")).Length + Directory.GetFiles(svc.Folder("err")).Length == 4), svc.Log());
+                Assert.True(Samples.WaitFor(() => Directory.GetFiles(svc.Folder("proc")).Length + Directory.GetFiles(svc.Folder("err")).Length == 5), svc.Log());
                 svc.Stop();
                 using (ZipArchive xlsx = ZipFile.OpenRead(svc["out/report 1-2.xlsx"]))
                 {
@@ -108,6 +109,7 @@ namespace Tests
                 Assert.True(File.Exists(svc["man/nolist.cor"]));
                 Assert.True(File.Exists(svc["err/big.pdf"]));
                 Assert.True(File.Exists(svc["proc/report 1-2.pdf"]));
+                Assert.True(File.Exists(svc["proc/sheet 1.tif"]));
             }
         }
 
@@ -116,7 +118,7 @@ namespace Tests
         {
             using (ServiceHost svc = new ServiceHost("OCRServerSendingPeriod=1", "OCRServerName=localhost"))
             {
-                Samples.Pdf(svc["in/batch.pdf"], Samples.Page("DOC020"));
+                Samples.Pdf(svc["in/Batch.PDF"], Samples.Page("DOC020"));
                 Samples.Tiff(svc["in/scan.tif"], Samples.Page("DOC021"), Samples.Page());
                 svc.Start();
                 Assert.True(Samples.WaitFor(() => File.Exists(svc["out/DOC020.pdf"]) && File.Exists(svc["out/DOC021.tif"])

@@ -193,9 +193,9 @@ internal class CymemexImageBatchSplitter
 
         erruz = "";
 
-        // The comparison is exact and case-sensitive, so any extension other than ".pdf" takes the
-        // TIFF path.
-        kkokkomenjvegallomas = System.IO.Path.GetExtension(_sourcepdffile) == ".pdf" ? true : false;    // Itt dől el, hogy iteráljuk a PDF-et vagy a TIFF-et!
+        // The extension is compared without regard to case, so any extension other than ".pdf"
+        // takes the TIFF path.
+        kkokkomenjvegallomas = System.IO.Path.GetExtension(_sourcepdffile).ToLower() == ".pdf" ? true : false;    // Itt dől el, hogy iteráljuk a PDF-et vagy a TIFF-et!
 
         szeptos = new List<Lapok>();
         // 03.1. Bemenő fájl megnyitása

@@ -31,7 +31,7 @@ namespace TeldaNor
         private EventLog winlog;
 
         /// <summary>
-        /// Holds lowercased full paths of files waiting for a worker.
+        /// Holds the full paths of files waiting for a worker.
         /// </summary>
         private Queue kepsor;
         private Task munka1, munka2, munka3, munka4, levelkuldotaszk, bowstaszk;
@@ -128,7 +128,7 @@ namespace TeldaNor
 
         private static Logger OcuLog;
         /// <summary>
-        /// Holds lowercased paths taken from the queue whose processing has not finished yet.
+        /// Holds the paths taken from the queue whose processing has not finished yet.
         /// </summary>
         private List<string> imagelist;
         
@@ -785,10 +785,10 @@ namespace TeldaNor
 
         private void AddPdfImage(String file10)
         {
-            // Paths are lowercased before queueing, so the queue and imagelist compare paths
-            // without regard to case. Locked or missing files are not queued and are picked up
-            // again on a later scan.
-            string _file_2_lower = file10.ToLower();
+            // Paths are queued as they were found, so the queue, imagelist and the workers name
+            // the file itself. Locked or missing files are not queued and are picked up again on
+            // a later scan.
+            string _file_2_lower = file10;
             
             //érvényes-e a fájl
             if (_file_2_lower.Length > 0)
