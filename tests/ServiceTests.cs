@@ -96,8 +96,11 @@ namespace Tests
                 Samples.Pdf(svc["in/nolist.pdf"], Samples.Page(grid: true), Samples.Page(grid: true));
                 Samples.Pdf(svc["in/big.pdf"], Samples.Page(), Samples.Page(), Samples.Page());
                 Samples.Tiff(svc["in/sheet 1.tif"], Samples.Page(grid: true));
+                // The export cannot be written: a folder holds its name.
+                Samples.Pdf(svc["in/blocked 1.pdf"], Samples.Page(grid: true));
+                Directory.CreateDirectory(svc["out/blocked 1.xlsx"]);
                 svc.Start();
-                Assert.True(Samples.WaitFor(() => Directory.GetFiles(svc.Folder("proc")).Length + Directory.GetFiles(svc.Folder("err")).Length == 5), svc.Log());
+                Assert.True(Samples.WaitFor(() => Directory.GetFiles(svc.Folder("proc")).Length + Directory.GetFiles(svc.Folder("err")).Length == 6), svc.Log());
                 svc.Stop();
                 using (ZipArchive xlsx = ZipFile.OpenRead(svc["out/report 1-2.xlsx"]))
                 {
@@ -108,6 +111,7 @@ namespace Tests
                 Assert.True(File.Exists(svc["man/mixed 1-2.cor"]));
                 Assert.True(File.Exists(svc["man/nolist.cor"]));
                 Assert.True(File.Exists(svc["err/big.pdf"]));
+                Assert.True(File.Exists(svc["err/blocked 1.pdf"]));
                 Assert.True(File.Exists(svc["proc/report 1-2.pdf"]));
                 Assert.True(File.Exists(svc["proc/sheet 1.tif"]));
             }

@@ -315,11 +315,11 @@ internal class CymemexImageBatchSplitter
                         CymemexCommonUtils.langsambitte(_licencokes);
                         szeptos.Add(new Lapok() { oldalszamtol = g, vonalkod = fff, oldalszamig = -1 });
                         }
+                    img.Dispose();
                         if ((_allni.megkellallni()))
                         {
                             break;
                         }
-                    img.Dispose();
                 }
 
                 if ((_allni.megkellallni()))
@@ -357,8 +357,8 @@ internal class CymemexImageBatchSplitter
 
                     if (_kellocr)
                     {
-                        // The output name is the barcode value itself, so two parts with the same
-                        // barcode get the same target name.
+                        // The output name is the barcode value itself; a later part with the same
+                        // barcode gets the next free name when it is moved into place.
                         kovkuckoner = Path.Combine(CymemexCommonUtils.FolderConversion(_sourcepdffile, _watchpath, _ocrinput), szeptos[i].vonalkod + ext2);
                     }
                     else
@@ -443,9 +443,9 @@ internal class CymemexImageBatchSplitter
                         {
                         }
                     }
-                    // A temp file name gives each part a unique name; only its file name is kept
-                    // and the extension is replaced.
-                    hova = Path.Combine(hova, Path.GetFileName(Path.GetTempFileName()));
+                    // A random file name gives each part a unique name without creating a file;
+                    // the extension is replaced.
+                    hova = Path.Combine(hova, Path.GetRandomFileName());
                     if (!kkokkomenjvegallomas && !_tif2pdf)
                         {
                         hova = Path.ChangeExtension(hova, ".tif");
@@ -578,7 +578,12 @@ internal class CymemexImageBatchSplitter
                                 {
                                 throw new IOException("Destination file name is not inside the destination folder: " + fff);
                                 }
-                            // An existing file with the same name is replaced.
+                            // An existing file with the same name is replaced, unless an earlier part
+                            // of this batch has that name: then the part gets the next free name.
+                            if (szeptos.FindIndex(x => x.igazinev == szeptos[i].igazinev) < i)
+                                {
+                                fff = CymemexCommonUtils.GetNextFileName(fff);
+                                }
                             File.Delete(fff);
                             File.Move(szeptos[i].tmpnev, fff);
                             // Each saved part is also archived next to its destination.
@@ -804,10 +809,25 @@ internal class CymemexImageBatchSplitter
 
         // The raw DCT stream is a complete JPEG, so GDI+ can decode it without running it through
         // PDF filters.
-        byte[] stream = image.Stream.Value;
         MemoryStream ms = new MemoryStream();
-        ms.Write(stream, 0, stream.Length);
-        Image img = Image.FromStream(ms);
+        Image img = null;
+        try
+        {
+            byte[] stream = image.Stream.Value;
+            ms.Write(stream, 0, stream.Length);
+            img = Image.FromStream(ms);
+        }
+        catch (Exception exim)
+        {
+            // An image that cannot be decoded (corrupt, or its DCT data behind another filter) is
+            // logged and treated as no barcode on the page.
+            if (naplox != null)
+            {
+                naplox.Error("Image decode exception: {0} ", exim.Message);
+            }
+            ms.Dispose();
+            return filename;
+        }
 
         filename = oldalolvas(img, _elo, naplox);
         img.Dispose();

@@ -211,7 +211,7 @@ public class CymemexSysControl
     /// <summary>
     /// Embedded resource names are the assembly's default namespace plus the file name. The three
     /// VintaSoft libraries are written to disk and loaded from file. The other libraries are loaded
-    /// from bytes only. The native Magick library matches OS bitness, not process bitness.
+    /// from bytes only. The native Magick library matches the bitness of the process.
     /// </summary>
     public static void LoadDlls(string nameassembly)
     {
@@ -227,7 +227,7 @@ public class CymemexSysControl
         ManagedDllLoad(nameassembly + ".Magick.NET.SystemDrawing.dll", "Magick.NET.SystemDrawing.dll", false);
         ManagedDllLoad(nameassembly + ".Magick.NET-Q8-AnyCPU.dll", "Magick.NET-Q8-AnyCPU.dll", false);
 
-        if (Is64bitOS())
+        if (Environment.Is64BitProcess)
         {
             UnmanagedDllLoad(nameassembly + ".Magick.Native-Q8-x64.dll", "Magick.Native-Q8-x64.dll");
         }
@@ -264,8 +264,9 @@ public class CymemexSysControl
     
     /// <summary>
     /// Writes an embedded native DLL into an "mssrv" folder, which is per-user temp on a
-    /// workstation and ProgramData on a server. LoadLibrary then loads it. Copy failures are
-    /// ignored, so a file left from an earlier run may be loaded instead.
+    /// workstation and ProgramData on a server. LoadLibrary then loads it. When the copy fails,
+    /// nothing is loaded, so a file left there by another account is never loaded instead; a
+    /// failed copy or load is written to the event log.
     /// </summary>
     private static void UnmanagedDllLoad(string embeddedResource, string umfileName)
     {
@@ -325,11 +326,23 @@ public class CymemexSysControl
             }
             catch
             {
+                try
+                {
+                    eveloger.WriteEntry("Delete this folder: " + tpath, EventLogEntryType.Error);
+                }
+                catch (Exception)
+                {
+                }
+                eveloger.Dispose();
+                return;
             }
         }
         try
         {
-            LoadLibrary(path_fixcsatl);
+            if (LoadLibrary(path_fixcsatl) == IntPtr.Zero)
+            {
+                eveloger.WriteEntry("Cannot load: " + path_fixcsatl, EventLogEntryType.Error);
+            }
         }
         catch (Exception)
         {

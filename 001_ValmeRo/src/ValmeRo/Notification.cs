@@ -63,15 +63,19 @@ namespace ValmeRo {
             var levelcim = new MailMessage(_felado, _cimzett, "Report on unprocessed image files " + DateTime.Now.ToString(), uzenet);
             levelcim.BodyEncoding = UTF8Encoding.UTF8;
             levelcim.DeliveryNotificationOptions = DeliveryNotificationOptions.OnFailure;
-            levelhelyek.Send(levelcim);
-            levelcim.Dispose();
+            try {
+                levelhelyek.Send(levelcim);
+            } finally {
+                levelcim.Dispose();
+                levelhelyek.Dispose();
+            }
         }
         private void levelez() {
             int a, nmb = 0;
             string string_mappa;
             string _publikus = "Cymemex DDC Software - Report of unprocessed image files" + Environment.NewLine;
             _publikus += "----------------------------------------------------------------------" + Environment.NewLine;
-            _publikus += "Date:             " + DateTime.Now.ToString() + " (" + TimeZone.CurrentTimeZone.DaylightName + ")" + Environment.NewLine;
+            _publikus += "Date:             " + DateTime.Now.ToString() + " (" + (TimeZone.CurrentTimeZone.IsDaylightSavingTime(DateTime.Now) ? TimeZone.CurrentTimeZone.DaylightName : TimeZone.CurrentTimeZone.StandardName) + ")" + Environment.NewLine;
             _publikus += "Server:           " + Environment.MachineName + Environment.NewLine;
             _publikus += "Exception folder: " + Path.GetDirectoryName(fajlok[0]) + Environment.NewLine + Environment.NewLine;
 

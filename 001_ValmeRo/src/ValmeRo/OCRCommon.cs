@@ -34,8 +34,9 @@ namespace ValmeRo
             catch (Exception hiba)
             {
                 _olog.Error("OCR engine: OCR profil betoltese sikertelen | {0} | {1}", hiba.Message, hiba.ToString());
-                // A failed profile load drops the loader without disposing it, so EngineExists
-                // then reports false.
+                // A failed profile load unloads and drops the loader, so EngineExists then reports
+                // false.
+                engineLoader.Dispose();
                 engineLoader = null;
             }
         }

@@ -54,9 +54,9 @@ namespace ValmeRo.TableExtractor
 
             ocrparams.engineLoader = null;
 
-            // If the engine or its profile fails to load, _engineLoader stays null or keeps its
-            // previous value. When it is null, processing returns without touching the renamed
-            // file.
+            // If the engine or its profile fails to load, _engineLoader is null: the source is not
+            // renamed, stays in the source folder to be taken again, and an engine error is
+            // returned.
             ocrparams.loadEngine(_lokallog, enginepath);
             if (!ocrparams.EngineExists())
             {
@@ -69,7 +69,12 @@ namespace ValmeRo.TableExtractor
                 {
                     _lokallog.Error("OCR profil betoltese sikertelen!");
                 }
-                _engineLoader = ocrparams.engineLoader;
+            }
+            _engineLoader = ocrparams.engineLoader;
+            if (_engineLoader == null)
+            {
+                processokay = false;
+                lasterr = OcuError.Err_OcrEngine;
             }
 
             _varakozokepekmappa = varmappa;
@@ -86,7 +91,10 @@ namespace ValmeRo.TableExtractor
             string fname = Path.ChangeExtension(_pdffile, _tmpext);
             try
             {
-                File.Move(_pdffile, fname);
+                if (processokay)
+                {
+                    File.Move(_pdffile, fname);
+                }
             }
             catch (Exception ex)
             {
@@ -159,8 +167,8 @@ namespace ValmeRo.TableExtractor
 
             if ((string.IsNullOrEmpty(bemenetifajl)) || (engineLoader == null))
             {
-                // A missing input or a missing engine returns NO_Error, so the caller cannot tell
-                // this case apart from a success.
+                // A missing input returns NO_Error; ProcessTableExtract does not call this without
+                // an engine.
                 return hiba;
             }
 
@@ -220,10 +228,11 @@ namespace ValmeRo.TableExtractor
                     //Átmeneti képfájl létrehozása a varakozokepekbe
 
                     string fname = CymemexCommonUtils.FolderConversion(imagePath, watchpathroot, _varakozokepekmappa) + Path.GetFileName(imagePath);
+                    // A copy with the same name still in the waiting folder belongs to another
+                    // run: this one takes the next free name, and only its own copy is deleted.
+                    fname = CymemexCommonUtils.GetNextFileName(fname);
                     try
                     {
-                        // File.Copy without overwrite fails if a copy with the same name is still
-                        // in the waiting folder. The file is then treated as an image save error.
                         File.Copy(bemenetifajl, fname);
 
                     }
@@ -531,10 +540,11 @@ namespace ValmeRo.TableExtractor
                                 }
                             }
                         }
-                        else
+                        if (hiba != OcuError.NO_Error)
                         {
-                            // On failure the renamed source goes to the error folder under its own
-                            // name, replacing any file already there. No access rule is set on it.
+                            // On any failure, also one of the export, zip, folder delete or processed
+                            // move, the renamed source goes to the error folder under its own name,
+                            // replacing any file already there. No access rule is set on it.
                             dirname = CymemexCommonUtils.FolderConversion(bemenetifajl, watchpathroot, errormapparoot) + Path.GetFileName(bemenetifajl);
                             dirname = Path.ChangeExtension(dirname, Path.GetExtension(imagePath));
                             try
@@ -576,6 +586,15 @@ namespace ValmeRo.TableExtractor
             catch (Exception e)
             {
                 hiba = OcuError.Err_OcrEngine;
+                _lokallog.Error("OCR engine processing sikertelen: {0}", e.Message);
+                try
+                {
+                    if (document != null)
+                        document.Close();
+                }
+                catch (Exception)
+                {
+                }
             }
 
 
