@@ -297,6 +297,23 @@ namespace Tests
                     r.Close();
                 }
             });
+            // A page that does not open as an image gets an empty result, and the pages after it
+            // are still read by the one worker.
+            File.WriteAllText(Path.Combine(dir, "SCN00002.tif"), "not an image");
+            Samples.Tiff(Path.Combine(dir, "SCN00003.tif"), Samples.Page("INV0003", BarcodeFormat.CODE_128));
+            Ui.Run(() =>
+            {
+                ReaderBackground r = new ReaderBackground(dir, 2, 1, 0, 0, "INV", "INV");
+                r.Show();
+                Assert.True(Samples.WaitFor(() =>
+                {
+                    Application.DoEvents();
+                    return File.Exists(Path.Combine(dir, "SCN00003.txt"));
+                }));
+                r.Close();
+            });
+            Assert.Equal("", File.ReadAllText(Path.Combine(dir, "SCN00002.txt")));
+            Assert.Equal("INV0003", File.ReadAllText(Path.Combine(dir, "SCN00003.txt")));
             Directory.Delete(dir, true);
         }
 
@@ -317,6 +334,22 @@ namespace Tests
             });
             Assert.True(File.Exists(Path.Combine(dir, "SCN00042.tif")));
             Assert.Equal("43", File.ReadAllText(Path.Combine(dir, "counter.txt")));
+
+            // A profile whose file is gone is reported, and the scan goes on with the job's settings.
+            string name = "p" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            Directory.CreateDirectory(Profiles);
+            File.WriteAllText(Path.Combine(Profiles, name + ".ocf"), "PixelType=BW\n");
+            Ui.Run(() =>
+            {
+                mainfrm f = Open();
+                OpenBatch(f, dir);
+                Ui.Get<ComboBox>(f, "cbProfile").SelectedItem = name;
+                File.Delete(Path.Combine(Profiles, name + ".ocf"));
+                Ui.Answer("Couldn't load scanner driver special settings", form => Ui.Click(form, "OK"));
+                Ui.Click(f, "Scan");
+                f.Close();
+            });
+            Assert.True(File.Exists(Path.Combine(dir, "SCN00043.tif")));
             Directory.Delete(dir, true);
         }
     }

@@ -366,16 +366,18 @@ private bool OpenDeviceManager()
                 // options there.
                 if (_egzotikum == -1)
                 {
-                    using (FileStream stream = new FileStream(_scanprofilminden, FileMode.Open, FileAccess.Read))
+                    // A profile file that is missing or unreadable is reported like one the
+                    // driver refuses, and the scan goes on with the job's settings.
+                    try
                     {
-                        try
+                        using (FileStream stream = new FileStream(_scanprofilminden, FileMode.Open, FileAccess.Read))
                         {
                             _currentDevice.LoadSettings(stream);
                         }
-                        catch(Exception)
-                        {
-                            System.Windows.Forms.MessageBox.Show("Couldn't load scanner driver special settings.", "Error", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Hand);
-                        }
+                    }
+                    catch(Exception)
+                    {
+                        System.Windows.Forms.MessageBox.Show("Couldn't load scanner driver special settings.", "Error", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Hand);
                     }
                 }
                 else

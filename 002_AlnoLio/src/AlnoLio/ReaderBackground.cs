@@ -35,6 +35,11 @@ namespace AlnoLio
         string _testprefixAHB;
         System.IO.FileSystemWatcher watcher = null;
         int maksztask;
+        /// <summary>
+        /// 1 while a tick runs: a tick that comes while the previous one still waits for the UI
+        /// thread is skipped, so only one tick at a time fills the worker slots.
+        /// </summary>
+        int tickfut = 0;
         int w_x;
         int w_y;
         /// <summary>
@@ -157,6 +162,10 @@ namespace AlnoLio
         /// </summary>
         private void ATimer_Elapsed(Object sender, ElapsedEventArgs e)
         {
+            if (System.Threading.Interlocked.Exchange(ref tickfut, 1) == 1)
+            {
+                return;
+            }
             if (munka1 == null)
             {
                 InditMunka(ref munka1);
@@ -286,10 +295,12 @@ namespace AlnoLio
                         break;
                 }
             }
+            tickfut = 0;
         }
         /// <summary>
-        /// Marshals the count to the UI thread when called from a timer thread. Errors are
-        /// swallowed, for example once the form's handle is gone.
+        /// Posts the count to the UI thread when called from a timer thread, without waiting: the
+        /// UI thread may itself wait for the queue to empty. Errors are swallowed, for example
+        /// once the form's handle is gone.
         /// </summary>
         public void qlabupdate()
         {
@@ -297,8 +308,8 @@ namespace AlnoLio
             {
                 try
                 {
-                    qlabel.Invoke(new MethodInvoker(delegate { qlabel.Text = kepsor.Count.ToString(); }));
-                    qlabel.Invoke(new MethodInvoker(delegate { this.Update(); }));
+                    qlabel.BeginInvoke(new MethodInvoker(delegate { qlabel.Text = kepsor.Count.ToString(); }));
+                    qlabel.BeginInvoke(new MethodInvoker(delegate { this.Update(); }));
                 }
                 catch (Exception)
                 {
@@ -358,18 +369,25 @@ namespace AlnoLio
         private void AddScnImage(string file10)
         {
             // Duplicates are checked only against names still waiting. A name that was already
-            // taken by a worker can be queued again.
-            if (kepsor.Contains(file10)==false)
+            // taken by a worker can be queued again. The watcher, the startup scan and the timer
+            // use the queue from their own threads.
+            lock (kepsor)
             {
-                kepsor.Enqueue(file10);
+                if (kepsor.Contains(file10)==false)
+                {
+                    kepsor.Enqueue(file10);
+                }
             }
         }
         private string GetScnImage()
         {
             string vissza = "";
-            if (kepsor.Count > 0)
+            lock (kepsor)
             {
-                vissza = (string)kepsor.Dequeue();
+                if (kepsor.Count > 0)
+                {
+                    vissza = (string)kepsor.Dequeue();
+                }
             }
             return vissza;
         }
@@ -457,7 +475,9 @@ namespace AlnoLio
             char separatorChar = System.IO.Path.DirectorySeparatorChar;
             imagefiletxt = dirname + separatorChar + System.IO.Path.GetFileNameWithoutExtension(imagefile) + ".txt";
             // Retries every 500 ms until the image opens, so a file that is locked or still being
-            // written only delays the read.
+            // written only delays the read. After 20 tries (10 s) a file that does not open (not
+            // an image, or gone) gets an empty result and the worker is free again.
+            int probak = 0;
             do
             {
                 try
@@ -474,7 +494,7 @@ namespace AlnoLio
                 {
                     System.Threading.Thread.Sleep(500);
                 }
-            } while (!isFileReady);
+            } while (!isFileReady && ++probak < 20);
             voltvalid = false;
             ertek = "";
             if (voltvalid == false)
@@ -499,14 +519,14 @@ namespace AlnoLio
                     ms.Dispose();
                     try
                     {
-                        // Only NotImplementedException is handled here. Any other exception leaves
-                        // the method before the .txt file is written.
+                        // A read failure counts as no barcode, so the .txt file is still written.
                         inpbc = bramin.ReadBarcodes(segment);
                     }
-                    catch (NotImplementedException)
+                    catch (Exception)
                     {
                         inpbc = null;
                     }
+                    segment.Dispose();
                     if (inpbc != null)
                     {
                         if ((inpbc.Length > 0) && (elo != null))

@@ -190,11 +190,12 @@ namespace AlnoLio
             Int32 count = 1;
             try
             {
-                ImageCollection imageCollection = new ImageCollection();
-                imageCollection.Add(fileName);
-                count = imageCollection.Count;
-                imageCollection.ClearAndDisposeItems();
-                imageCollection.Dispose();
+                using (ImageCollection imageCollection = new ImageCollection())
+                {
+                    imageCollection.Add(fileName);
+                    count = imageCollection.Count;
+                    imageCollection.ClearAndDisposeItems();
+                }
                 GC.WaitForPendingFinalizers();
             }
             catch (Exception)
