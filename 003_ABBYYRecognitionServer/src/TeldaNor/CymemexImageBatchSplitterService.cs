@@ -36,6 +36,10 @@ namespace TeldaNor
         private Queue kepsor;
         private Task munka1, munka2, munka3, munka4, levelkuldotaszk, bowstaszk;
         private System.Timers.Timer aTimer, uzenettimer, bowstimer, ocrtimer;
+        /// <summary>
+        /// Held by a source folder tick and by StopTimer, so a stop waits for a running tick.
+        /// </summary>
+        private readonly object idozitozar = new object();
         private string ocrrtlpath;
 
         private string watchpath;
@@ -502,67 +506,76 @@ namespace TeldaNor
 
         private void ATimer_Elapsed(object sender, System.Timers.ElapsedEventArgs e)
         {
-            // A System.Timers.Timer callback runs on a thread-pool thread and can overlap the next
-            // tick, so the timer is off while the worker slots are checked and filled.
-            aTimer.Enabled = false;
+            // StopTimer takes the same lock: a stop waits for a running tick, and a tick that comes
+            // after the stop finds no timer and does nothing.
+            lock (idozitozar)
+            {
+                if (aTimer == null)
+                {
+                    return;
+                }
+                // A System.Timers.Timer callback runs on a thread-pool thread and can overlap the next
+                // tick, so the timer is off while the worker slots are checked and filled.
+                aTimer.Enabled = false;
 
-            // Slot 1 is always used, so MaxTasks 0 and 1 both give one worker. Slots 2 to 4 are
-            // used only when MaxTasks is at least their number.
-            if (munka1 == null)
-            {
-                InditMunka(ref munka1);
-            }
-            else if (munka1.IsCompleted)
-            {
-                InditMunka(ref munka1);
-            }
+                // Slot 1 is always used, so MaxTasks 0 and 1 both give one worker. Slots 2 to 4 are
+                // used only when MaxTasks is at least their number.
+                if (munka1 == null)
+                {
+                    InditMunka(ref munka1);
+                }
+                else if (munka1.IsCompleted)
+                {
+                    InditMunka(ref munka1);
+                }
 
-            if (munka2 == null)
-            {
-                if (maksztask >= 2)
+                if (munka2 == null)
+                {
+                    if (maksztask >= 2)
+                    {
+                        InditMunka(ref munka2);
+                    }
+                }
+                else if (munka2.IsCompleted && maksztask >= 2)
                 {
                     InditMunka(ref munka2);
                 }
-            }
-            else if (munka2.IsCompleted && maksztask >= 2)
-            {
-                InditMunka(ref munka2);
-            }
 
-            if (munka3 == null)
-            {
-                if (maksztask >= 3)
+                if (munka3 == null)
+                {
+                    if (maksztask >= 3)
+                    {
+                        InditMunka(ref munka3);
+                    }
+                }
+                else if (munka3.IsCompleted && maksztask >= 3)
                 {
                     InditMunka(ref munka3);
                 }
-            }
-            else if (munka3.IsCompleted && maksztask >= 3)
-            {
-                InditMunka(ref munka3);
-            }
 
-            if (munka4 == null)
-            {
-                if (maksztask >= 4)
+                if (munka4 == null)
+                {
+                    if (maksztask >= 4)
+                    {
+                        InditMunka(ref munka4);
+                    }
+
+                }
+                else if (munka4.IsCompleted && maksztask >= 4)
                 {
                     InditMunka(ref munka4);
                 }
 
-            }
-            else if (munka4.IsCompleted && maksztask >= 4)
-            {
-                InditMunka(ref munka4);
-            }
-
-            // The source folder is only rescanned when the queue is empty. Files found here wait
-            // for the next tick to be started.
-            if (kepsor.Count==0)
-            {
-                fillpdf();
-            }
+                // The source folder is only rescanned when the queue is empty. Files found here wait
+                // for the next tick to be started.
+                if (kepsor.Count==0)
+                {
+                    fillpdf();
+                }
 
 
-            aTimer.Enabled = true;
+                aTimer.Enabled = true;
+            }
         }
 
 
@@ -637,9 +650,24 @@ namespace TeldaNor
                         // path.
                         File.Move(kephelye_varakozoban, kep);
                     }
-                    catch (Exception)
+                    catch (Exception ex)
                     {
-                        
+                        // A file that cannot go back is not left in the waiting folder, where the
+                        // next probe of the same name would delete it: it goes to the exception
+                        // folder, and no worker starts on the missing source path.
+                        OcuLog.Error("Moving back did not succeed. File: {0} ({1})", kep, ex.Message);
+                        try
+                        {
+                            File.Move(kephelye_varakozoban, CymemexCommonUtils.FolderConversion(kep, watchpath, errormappa) + Path.GetFileName(kep));
+                        }
+                        catch (Exception)
+                        {
+                        }
+                        lock (imagelist)
+                        {
+                            imagelist.Remove(kep);
+                        }
+                        kep = "";
                     }
 
                     if (kep.Length > 0)
@@ -671,7 +699,10 @@ namespace TeldaNor
                 // next tick can fill it again.
                 if (vissza_mutatojel != null)
                 {
-                    imagelist.Remove(vissza_mutatojel);
+                    lock (imagelist)
+                    {
+                        imagelist.Remove(vissza_mutatojel);
+                    }
                     AddPdfImage(vissza_mutatojel);
                 }
             }
@@ -728,8 +759,11 @@ namespace TeldaNor
             
             
             // Workers remove their own entry when done, which frees the path to be queued again if
-            // the file is still in the source folder.
-            imagelist.RemoveAt(imagelist.IndexOf(_originalneve));
+            // the file is still in the source folder. The list is shared with the timer thread.
+            lock (imagelist)
+            {
+                imagelist.RemoveAt(imagelist.IndexOf(_originalneve));
+            }
         }
 
         private OcuError ProcessTableExtractStart(string _pdffile)
@@ -742,7 +776,10 @@ namespace TeldaNor
                 _vissza=tab.ProcessTableExtract(_pdffile, watchpath, celmappa, errormappa, processedmappa, manualmappa, _tableextrmanualthreshold, _tableextrmaxpages, OcuLog, stopkontroll, ocrrtlpath, _filetorlesnap, _varakozokepekmappa);
                 tab = null;
             }
-            imagelist.RemoveAt(imagelist.IndexOf(_originalneve));
+            lock (imagelist)
+            {
+                imagelist.RemoveAt(imagelist.IndexOf(_originalneve));
+            }
 
             return _vissza;
         }
@@ -794,10 +831,13 @@ namespace TeldaNor
             if (_file_2_lower.Length > 0)
             {
                 //sorba csak akkor rakjuk, ha még nincs benne a sorban és nem dolgozzuk éppen és létezik
-                if (!kepsor.Contains(_file_2_lower) && !imagelist.Contains(_file_2_lower) && !CymemexCommonUtils.IsFileLocked(_file_2_lower) && File.Exists(_file_2_lower))
+                lock (imagelist)
                 {
-                    kepsor.Enqueue(_file_2_lower);
-                    OcuLog.Info(langman.GetString("addtoq"), _file_2_lower, kepsor.Count);
+                    if (!kepsor.Contains(_file_2_lower) && !imagelist.Contains(_file_2_lower) && !CymemexCommonUtils.IsFileLocked(_file_2_lower) && File.Exists(_file_2_lower))
+                    {
+                        kepsor.Enqueue(_file_2_lower);
+                        OcuLog.Info(langman.GetString("addtoq"), _file_2_lower, kepsor.Count);
+                    }
                 }
             }
 
@@ -812,7 +852,10 @@ namespace TeldaNor
                 _vissza = (string)kepsor.Dequeue();
                 // A dequeued path is recorded as in progress so later scans do not queue it again
                 // while a worker has it. Returns null when the queue is empty.
-                imagelist.Add(_vissza);
+                lock (imagelist)
+                {
+                    imagelist.Add(_vissza);
+                }
             }
 
             return _vissza;
@@ -832,9 +875,13 @@ namespace TeldaNor
 
         private void StopTimer()
         {
-            aTimer.Enabled = false;
-            aTimer.Elapsed -= new ElapsedEventHandler(ATimer_Elapsed);
-            aTimer.Dispose();
+            lock (idozitozar)
+            {
+                aTimer.Enabled = false;
+                aTimer.Elapsed -= new ElapsedEventHandler(ATimer_Elapsed);
+                aTimer.Dispose();
+                aTimer = null;
+            }
         }
 
 
@@ -957,8 +1004,6 @@ namespace TeldaNor
             NotifyStopTimer();
             StopTimer();
 
-            imagelist = null;
-            
             // The queue is cleared so that the wait below only waits for files already being
             // processed.
             kepsor.Clear();
@@ -970,6 +1015,8 @@ namespace TeldaNor
             }
 
             kepsor = null;
+            // Workers remove their own entries, so the list goes only after the last one finished.
+            imagelist = null;
 
             
 
