@@ -21,7 +21,16 @@ namespace ValmeRo
         {
             if (engineLoader == null)
             {
-                engineLoader = new EngineLoader(_olog,ocrpath);
+                // A failed load leaves engineLoader null, so EngineExists then reports false.
+                try
+                {
+                    engineLoader = new EngineLoader(_olog,ocrpath);
+                }
+                catch (Exception hiba)
+                {
+                    _olog.Error("OCR engine: OCR engine betoltese sikertelen | {0} | {1}", hiba.Message, hiba.ToString());
+                    engineLoader = null;
+                }
             }
         }
 

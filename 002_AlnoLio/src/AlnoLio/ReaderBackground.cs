@@ -36,8 +36,8 @@ namespace AlnoLio
         System.IO.FileSystemWatcher watcher = null;
         int maksztask;
         /// <summary>
-        /// 1 while a tick runs: a tick that comes while the previous one still waits for the UI
-        /// thread is skipped, so only one tick at a time fills the worker slots.
+        /// 1 while a tick runs: a tick that comes while the previous one still runs is skipped, so
+        /// only one tick at a time fills the worker slots.
         /// </summary>
         int tickfut = 0;
         int w_x;
@@ -295,7 +295,7 @@ namespace AlnoLio
                         break;
                 }
             }
-            tickfut = 0;
+            System.Threading.Interlocked.Exchange(ref tickfut, 0);
         }
         /// <summary>
         /// Posts the count to the UI thread when called from a timer thread, without waiting: the
