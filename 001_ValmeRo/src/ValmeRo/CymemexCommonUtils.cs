@@ -9,7 +9,7 @@ using System.Text;
 
 namespace ValmeRo
 {
-    class CymemexCommonUtils
+    partial class CymemexCommonUtils
     {
 /// <summary>
 /// Converts a multi-page TIFF into a PDF beside it with the same base name. Returns false if the

@@ -3,7 +3,7 @@ using System.IO;
 
 namespace ValmeRo
 {
-internal class CymemexCommonUtils2
+internal partial class CymemexCommonUtils
 {
 
 
