@@ -126,9 +126,8 @@ public static bool IsFileLocked(string patho)
         File.Move(patho, sBackup);
         br = false;
     }
-    catch (Exception hiba)
+    catch (Exception)
     {
-        string zzzz = hiba.Message;
         br = true;
     }
     // Moves the file back right away. If this move fails, the file is left under its ".lck" name.
@@ -275,7 +274,7 @@ public static string GetNextFileName(string fullPath)
 /// 2-hour gap stops repeated sweeps within the same hour window. When xnap is zero or negative,
 /// nothing is deleted.
 /// </summary>
-public static void DeleteHandler(string fullPath, int xnap, NLog.Logger uff)
+public static void DeleteHandler(string fullPath, int xnap, NLog.Logger naplo)
 {
     DateTime? xre = DateTime.Now;
     DateTime? xvolt;
@@ -317,7 +316,7 @@ public static void DeleteHandler(string fullPath, int xnap, NLog.Logger uff)
                     }
                     catch (Exception hiba)
                     {
-                        uff.Error("DeleteHandler Delete pdf: Cannot delete: {0} {1} {2}", files[i], hiba.Message, hiba.InnerException);
+                        naplo.Error("DeleteHandler Delete pdf: Cannot delete: {0} {1} {2}", files[i], hiba.Message, hiba.InnerException);
                     }
                 }
             }
@@ -334,7 +333,7 @@ public static void DeleteHandler(string fullPath, int xnap, NLog.Logger uff)
                     }
                     catch (Exception hiba)
                     {
-                        uff.Error("DeleteHandler Delete tif: Cannot delete: {0} {1} {2}", files[i], hiba.Message, hiba.InnerException);
+                        naplo.Error("DeleteHandler Delete tif: Cannot delete: {0} {1} {2}", files[i], hiba.Message, hiba.InnerException);
                     }
                 }
             }

@@ -117,21 +117,21 @@ internal class CymemexImageBatchSplitter
         int i, j, k;
 
         PdfDocument inputDocument = null;   // input pdf to be processed
-        PdfDocument vadalap = null;         // Szabványos pdf ahova a legyártott lap kerül
-        string kovkuckoner = "";             // Output file név
-        string fff = "";
+        PdfDocument kimenopdf = null;         // Szabványos pdf ahova a legyártott lap kerül
+        string kimenetinev = "";             // Output file név
+        string fajlnev = "";
         string hova = "";                                                           // Ezek a temp fájlok aminekt emozgatjuk munka/temp ellenőrző vagy közvetlenül, az ocr outputba
         string _processedFullName;
         string _tmpFullName;
         string _workFullName;
 
-        List<Lapok> szeptos;
-        TiffFile tif2=null,tif3;
+        List<Lapok> reszek;
+        TiffFile bementif=null,kimenotif;
 
         bool oki = true;
 
         ImageMagick.MagickImageCollection magiccollectio;
-        bool kkokkomenjvegallomas = true;
+        bool pdfbemenet = true;
 
         if (_lokallog != null)
             {
@@ -157,9 +157,9 @@ internal class CymemexImageBatchSplitter
             {
             File.Move(_sourcepdffile,_processedFullName);
             }
-        catch (Exception exx)
+        catch (Exception ex)
             {
-            _lokallog.Error("Unable to start file processing: " + _sourcepdffile + "  (" + exx.Message + ")");
+            _lokallog.Error("Unable to start file processing: " + _sourcepdffile + "  (" + ex.Message + ")");
             oki = false;
             }
         if (!oki) 
@@ -173,7 +173,7 @@ internal class CymemexImageBatchSplitter
             // moved to the processed or error folder.
             _tmpFullName = Path.ChangeExtension(_sourcepdffile, _tmpext);
             }
-        catch (Exception ubd)
+        catch (Exception)
             {
             _tmpFullName = "";
             }
@@ -185,9 +185,9 @@ internal class CymemexImageBatchSplitter
             {
             File.Copy(_tmpFullName, _workFullName);
             }
-        catch (Exception ahbz)
+        catch (Exception ex)
             {
-            _lokallog.Error("Temporary file creation error: " + _workFullName + "  (" + ahbz.Message + ")");
+            _lokallog.Error("Temporary file creation error: " + _workFullName + "  (" + ex.Message + ")");
             }
 
 
@@ -195,14 +195,14 @@ internal class CymemexImageBatchSplitter
 
         // The extension is compared without regard to case, so any extension other than ".pdf"
         // takes the TIFF path.
-        kkokkomenjvegallomas = System.IO.Path.GetExtension(_sourcepdffile).ToLower() == ".pdf" ? true : false;    // Itt dől el, hogy iteráljuk a PDF-et vagy a TIFF-et!
+        pdfbemenet = System.IO.Path.GetExtension(_sourcepdffile).ToLower() == ".pdf";    // Itt dől el, hogy iteráljuk a PDF-et vagy a TIFF-et!
 
-        szeptos = new List<Lapok>();
-        // 03.1. Bemenő fájl megnyitása
+        reszek = new List<Lapok>();
+        // Bemenő fájl megnyitása
         // A külsõ DLL-bõl meghívja az inputDocument PdfDocument változóba a PDF-et
         inputDocument = null;
-        tif2 = null;
-        if (kkokkomenjvegallomas)
+        bementif = null;
+        if (pdfbemenet)
             {
 
             try
@@ -211,9 +211,9 @@ internal class CymemexImageBatchSplitter
                 // Import mode is required so that pages can be added to another PdfDocument below.
                 inputDocument = PdfReader.Open(Path.Combine(new string[] { _workFullName }), PdfDocumentOpenMode.Import);
                 }
-            catch (Exception errr)
+            catch (Exception ex)
                 {
-                erruz = errr.Message;
+                erruz = ex.Message;
                 inputDocument = null;
                 }
             }
@@ -221,26 +221,26 @@ internal class CymemexImageBatchSplitter
             {
             try
                 {
-                tif2 = new TiffFile(_workFullName);
+                bementif = new TiffFile(_workFullName);
                 }
-            catch (Exception errr)
+            catch (Exception ex)
                 {
-                erruz = errr.Message;
-                tif2 = null;
+                erruz = ex.Message;
+                bementif = null;
                 }
             }
 
-        if (inputDocument != null || tif2 != null )
+        if (inputDocument != null || bementif != null )
         {
             int ii = 0;
 
-            if (kkokkomenjvegallomas)
+            if (pdfbemenet)
                 {
                 try
                     {
                     k = inputDocument.PageCount;
                     }
-                catch (Exception tret)
+                catch (Exception)
                     {
                     // A page count of zero skips the scan, leaving no barcodes, so the file goes
                     // to the error folder.
@@ -253,7 +253,7 @@ internal class CymemexImageBatchSplitter
                 }
             else
                 {
-                k = tif2.Pages.Count;
+                k = bementif.Pages.Count;
                 }
 
             // Each page is scanned in order; the first barcode page opens the first part, so pages
@@ -263,12 +263,12 @@ internal class CymemexImageBatchSplitter
                 if (g != 0) {
                     // If page 0 carries no matching barcode the scan stops at page 1, so a batch
                     // must start with a barcode page or it goes to the error folder.
-                    if (g > 0 && szeptos.Count == 0) break;	
+                    if (g > 0 && reszek.Count == 0) break;	
                 }
 
-                if ( kkokkomenjvegallomas )
+                if ( pdfbemenet )
                 {
-                    PdfDictionary pg = (PdfDictionary)inputDocument.Pages[g];
+                    PdfDictionary pg = inputDocument.Pages[g];
                     PdfDictionary resources = pg.Elements.GetDictionary("/Resources");
 
                 // Végigmegy az xobject elementek közt
@@ -287,11 +287,11 @@ internal class CymemexImageBatchSplitter
                                 PdfDictionary xObject = reference.Value as PdfDictionary;
                                 if (xObject != null && xObject.Elements.GetString("/Subtype") == "/Image")
                                     {
-                                    fff = ExportImage(xObject, ref ii, elo,_lokallog);
-                                    if (fff.Length != 0)
+                                    fajlnev = ExportImage(xObject, ref ii, elo,_lokallog);
+                                    if (fajlnev.Length != 0)
                                         {
                                         CymemexCommonUtils.langsambitte(_licencokes);
-                                        szeptos.Add(new Lapok() { oldalszamtol = g, vonalkod = fff, oldalszamig = -1});
+                                        reszek.Add(new Lapok() { oldalszamtol = g, vonalkod = fajlnev, oldalszamig = -1});
                                         break;
                                         }
                                     }
@@ -308,12 +308,12 @@ internal class CymemexImageBatchSplitter
                 else
                 {
                     // TIFF change
-                    System.Drawing.Image img = tif2.Pages[g].GetImage().GetAsBitmap();
-                    fff = oldalolvas(img, elo, _lokallog);
-                    if (fff.Length != 0)
+                    System.Drawing.Image img = bementif.Pages[g].GetImage().GetAsBitmap();
+                    fajlnev = oldalolvas(img, elo, _lokallog);
+                    if (fajlnev.Length != 0)
                         {
                         CymemexCommonUtils.langsambitte(_licencokes);
-                        szeptos.Add(new Lapok() { oldalszamtol = g, vonalkod = fff, oldalszamig = -1 });
+                        reszek.Add(new Lapok() { oldalszamtol = g, vonalkod = fajlnev, oldalszamig = -1 });
                         }
                     img.Dispose();
                         if ((_allni.megkellallni()))
@@ -330,90 +330,89 @@ internal class CymemexImageBatchSplitter
             }
 
             // Logok megtalálva
-            if (!_allni.megkellallni() && szeptos.Count > 0)
+            if (!_allni.megkellallni() && reszek.Count > 0)
             {
                 if (_lokallog != null)
                     {
-                    _lokallog.Info("Barcodes found. File: {0}  Barcodes: {1} pcs", Path.GetFileName(_sourcepdffile), szeptos.Count);
+                    _lokallog.Info("Barcodes found. File: {0}  Barcodes: {1} pcs", Path.GetFileName(_sourcepdffile), reszek.Count);
                     }
 
-                for (i = 1; i < szeptos.Count; i++)
+                for (i = 1; i < reszek.Count; i++)
                 {
                     // Each part ends one page before the next barcode page. Example: barcodes on
                     // pages 0, 3 and 7 of 10 give parts 0-2, 3-6 and 7-9.
-                    szeptos[i - 1].oldalszamig = szeptos[i].oldalszamtol - 1;
+                    reszek[i - 1].oldalszamig = reszek[i].oldalszamtol - 1;
                 }
                 // The last part always runs to the final page, k - 1.
-                szeptos[szeptos.Count - 1].oldalszamig = k - 1;
+                reszek[reszek.Count - 1].oldalszamig = k - 1;
 
-                for (i = 0; i < szeptos.Count; i++)
+                for (i = 0; i < reszek.Count; i++)
                 {
 
                     string ext2 = ".pdf";
                     // TIFF input stays TIFF unless conversion to PDF is asked for; PDF input
                     // always yields PDF.
-                    if (!kkokkomenjvegallomas && !_tif2pdf)
+                    if (!pdfbemenet && !_tif2pdf)
                         ext2 = ".tif";
 
                     if (_kellocr)
                     {
                         // The output name is the barcode value itself; a later part with the same
                         // barcode gets the next free name when it is moved into place.
-                        kovkuckoner = Path.Combine(CymemexCommonUtils.FolderConversion(_sourcepdffile, _watchpath, _ocrinput), szeptos[i].vonalkod + ext2);
+                        kimenetinev = Path.Combine(CymemexCommonUtils.FolderConversion(_sourcepdffile, _watchpath, _ocrinput), reszek[i].vonalkod + ext2);
                     }
                     else
                     {
                         hova = CymemexCommonUtils.FolderConversion(_sourcepdffile, _watchpath, _targetfolder);
-                        kovkuckoner = Path.Combine(hova, szeptos[i].vonalkod + ext2);
+                        kimenetinev = Path.Combine(hova, reszek[i].vonalkod + ext2);
                     }
 
-                    vadalap = new PdfDocument();
+                    kimenopdf = new PdfDocument();
                     magiccollectio = new ImageMagick.MagickImageCollection();
-                    tif3 = null;
-                    if (!kkokkomenjvegallomas && !_tif2pdf)
+                    kimenotif = null;
+                    if (!pdfbemenet && !_tif2pdf)
                     {
-                        tif3 = new TiffFile();
+                        kimenotif = new TiffFile();
                         // The compression for every part is chosen from the pixel format of the
                         // first input page: bilevel pages get CCITT Group 4, all others JPEG at
                         // quality 75.
-                        if (tif2.Pages[0].GetImage().PixelFormat == Vintasoft.Imaging.PixelFormat.Indexed1)
+                        if (bementif.Pages[0].GetImage().PixelFormat == Vintasoft.Imaging.PixelFormat.Indexed1)
                         {
-                            tif3.Pages.EncoderSettings.Compression = Vintasoft.Imaging.Codecs.ImageFiles.Tiff.TiffCompression.CcittGroup4;
+                            kimenotif.Pages.EncoderSettings.Compression = Vintasoft.Imaging.Codecs.ImageFiles.Tiff.TiffCompression.CcittGroup4;
                         }
                         else
                         {
-                            tif3.Pages.EncoderSettings.Compression = Vintasoft.Imaging.Codecs.ImageFiles.Tiff.TiffCompression.Jpeg;
-                            tif3.Pages.EncoderSettings.JpegQuality = 75;
+                            kimenotif.Pages.EncoderSettings.Compression = Vintasoft.Imaging.Codecs.ImageFiles.Tiff.TiffCompression.Jpeg;
+                            kimenotif.Pages.EncoderSettings.JpegQuality = 75;
                         }
                     }
 
-                    if (kkokkomenjvegallomas)
+                    if (pdfbemenet)
                     {
                         // Version 14 means PDF 1.4 in PDFsharp.
-                        vadalap.Version = 14;
-                        vadalap.Info.Title = Path.GetFileName(_sourcepdffile);
-                        vadalap.Info.Keywords = szeptos[i].vonalkod;
-                        vadalap.Info.Subject = szeptos[i].vonalkod;
-                        vadalap.Info.Creator = "Cymemex - www.docvendor.example";
-                        vadalap.Info.Author = "Cymemex " + DateTime.Now.ToString();
+                        kimenopdf.Version = 14;
+                        kimenopdf.Info.Title = Path.GetFileName(_sourcepdffile);
+                        kimenopdf.Info.Keywords = reszek[i].vonalkod;
+                        kimenopdf.Info.Subject = reszek[i].vonalkod;
+                        kimenopdf.Info.Creator = "Cymemex - www.docvendor.example";
+                        kimenopdf.Info.Author = "Cymemex " + DateTime.Now.ToString();
                     }
 
                     // A beolvasott inputDocument PDF-böl kimásoljunk minden oldalt
-                    for (j = szeptos[i].oldalszamtol; j <= szeptos[i].oldalszamig; j++)
+                    for (j = reszek[i].oldalszamtol; j <= reszek[i].oldalszamig; j++)
                     {
                         CymemexCommonUtils.langsambitte(_licencokes);
-                        if (kkokkomenjvegallomas)
+                        if (pdfbemenet)
                             {
-                            PdfPage ld = vadalap.AddPage(inputDocument.Pages[j]);
+                            kimenopdf.AddPage(inputDocument.Pages[j]);
                         }
                         else
                         {
-                            Bitmap iii = tif2.Pages[j].GetImage().GetAsBitmap();
-                            Bitmap hh = iii;
+                            Bitmap lapkep = bementif.Pages[j].GetImage().GetAsBitmap();
 
                             if (_tif2pdf)
                             {
-                                magiccollectio.Add(new ImageMagick.MagickImage(new ImageMagick.Factories.MagickFactory().Image.Create<byte>(hh)));
+                                magiccollectio.Add(new ImageMagick.MagickImage(new ImageMagick.Factories.MagickFactory().Image.Create<byte>(lapkep)));
                                 magiccollectio[magiccollectio.Count - 1].Format = ImageMagick.MagickFormat.Pdf;
                                 magiccollectio[magiccollectio.Count - 1].Quality = 75;
                                 magiccollectio[magiccollectio.Count - 1].Settings.Compression = ImageMagick.CompressionMethod.JPEG;
@@ -421,12 +420,12 @@ internal class CymemexImageBatchSplitter
                             else
                             {
                                 MemoryStream ms = new MemoryStream();
-                                hh.Save(ms, System.Drawing.Imaging.ImageFormat.Bmp);
+                                lapkep.Save(ms, System.Drawing.Imaging.ImageFormat.Bmp);
                                 ms.Position = 0;
-                                tif3.Pages.Add(new Vintasoft.Imaging.VintasoftImage(ms, false));
+                                kimenotif.Pages.Add(new Vintasoft.Imaging.VintasoftImage(ms, false));
                                 ms.Dispose();
                             }
-                            hh.Dispose();
+                            lapkep.Dispose();
                         }
                     }
 
@@ -439,14 +438,14 @@ internal class CymemexImageBatchSplitter
                         {
                             Directory.CreateDirectory(hova);
                         }
-                        catch (Exception ahbz)
+                        catch (Exception)
                         {
                         }
                     }
                     // A random file name gives each part a unique name without creating a file;
                     // the extension is replaced.
                     hova = Path.Combine(hova, Path.GetRandomFileName());
-                    if (!kkokkomenjvegallomas && !_tif2pdf)
+                    if (!pdfbemenet && !_tif2pdf)
                         {
                         hova = Path.ChangeExtension(hova, ".tif");
                         }
@@ -455,27 +454,27 @@ internal class CymemexImageBatchSplitter
                         hova = Path.ChangeExtension(hova, ".pdf");
                         }
 
-                    szeptos[i].tmpnev = hova;
-                    szeptos[i].igazinev = kovkuckoner;
+                    reszek[i].tmpnev = hova;
+                    reszek[i].igazinev = kimenetinev;
                     try
                     {
-                        vadalap.Options.NoCompression = false;
-                        vadalap.Options.CompressContentStreams = true;
+                        kimenopdf.Options.NoCompression = false;
+                        kimenopdf.Options.CompressContentStreams = true;
                     }
-                    catch (Exception ha)
+                    catch (Exception)
                     {
                     }
-                    if (kkokkomenjvegallomas)
+                    if (pdfbemenet)
                         {
                         try
                             {
-                                vadalap.Save(hova);
+                                kimenopdf.Save(hova);
                                 }
-                        catch (Exception str)
+                        catch (Exception ex)
                             {
                             if (_lokallog != null)
                                 {
-                                    _lokallog.Error("Temporary saving (PS) error. File: {0} (Message: {1})", hova, str.ToString());
+                                    _lokallog.Error("Temporary saving (PS) error. File: {0} (Message: {1})", hova, ex.ToString());
                                 }
                             }
                         }
@@ -483,49 +482,49 @@ internal class CymemexImageBatchSplitter
                         {
                         MemoryStream ms10 = new MemoryStream();
                         magiccollectio.Write(ms10);
-                        PdfDocument inputDocument2 = PdfReader.Open(ms10);
-                        inputDocument2.Version = 14;
-                        inputDocument2.Info.Title = Path.GetFileName(_sourcepdffile);
-                        inputDocument2.Info.Keywords = szeptos[i].vonalkod;
-                        inputDocument2.Info.Subject = szeptos[i].vonalkod;
-                        inputDocument2.Info.Creator = "Cymemex - www.docvendor.example";
-                        inputDocument2.Info.Author = "Cymemex " + DateTime.Now.ToString();
+                        PdfDocument magickpdf = PdfReader.Open(ms10);
+                        magickpdf.Version = 14;
+                        magickpdf.Info.Title = Path.GetFileName(_sourcepdffile);
+                        magickpdf.Info.Keywords = reszek[i].vonalkod;
+                        magickpdf.Info.Subject = reszek[i].vonalkod;
+                        magickpdf.Info.Creator = "Cymemex - www.docvendor.example";
+                        magickpdf.Info.Author = "Cymemex " + DateTime.Now.ToString();
                         try
                             {
-                            inputDocument2.Save(hova);
+                            magickpdf.Save(hova);
                                 }
-                        catch (Exception str)
+                        catch (Exception ex)
                             {
                             if (_lokallog != null)
                                 {
-                                    _lokallog.Error("Temporary saving (IM) error. File: {0} (Message: {1})", hova, str.ToString());
+                                    _lokallog.Error("Temporary saving (IM) error. File: {0} (Message: {1})", hova, ex.ToString());
                                 }
                             }
                         ms10.Dispose();
-                        inputDocument2.Close();
-                        inputDocument2.Dispose();
+                        magickpdf.Close();
+                        magickpdf.Dispose();
                         }
                     else
                         {
                         // An empty TIFF cannot be saved, so nothing is written when no pages were
                         // added.
-                        if (tif3.Pages.Count > 0)
+                        if (kimenotif.Pages.Count > 0)
                             {
-                            tif3.Save(hova);
+                            kimenotif.Save(hova);
                             }
                         }
-                    if (!kkokkomenjvegallomas && !_tif2pdf)
+                    if (!pdfbemenet && !_tif2pdf)
                         {
                             try
                                 {
-                                tif3.Dispose();
+                                kimenotif.Dispose();
                                 }
-                            catch (Exception ahbfz)
+                            catch (Exception)
                                 {
                                 }
                         }
 
-                    vadalap.Dispose();
+                    kimenopdf.Dispose();
                     magiccollectio.Dispose();
                     // Waiting for finalizers releases image and stream resources between parts of
                     // large batches.
@@ -542,29 +541,29 @@ internal class CymemexImageBatchSplitter
         // where it is.
         if (!_allni.megkellallni())
             {
-            if (inputDocument != null || tif2 != null)
+            if (inputDocument != null || bementif != null)
                 {
                 try
                     {
                     inputDocument.Dispose();
                     }
-                catch (Exception br)
+                catch (Exception)
                     {
                     }
                 try
                     {
-                    tif2.Dispose();
+                    bementif.Dispose();
                     }
-                catch (Exception br)
+                catch (Exception)
                     {
                     }
 
-                if (szeptos.Count > 0)
+                if (reszek.Count > 0)
                     {
 
-                    for (i = 0; i < szeptos.Count; i++)
+                    for (i = 0; i < reszek.Count; i++)
                         {
-                        fff = szeptos[i].igazinev;
+                        fajlnev = reszek[i].igazinev;
                         string celmappa = _kellocr
                             ? CymemexCommonUtils.FolderConversion(_sourcepdffile, _watchpath, _ocrinput)
                             : CymemexCommonUtils.FolderConversion(_sourcepdffile, _watchpath, _targetfolder);
@@ -574,30 +573,30 @@ internal class CymemexImageBatchSplitter
                             // The barcode text becomes part of the path, so a value with
                             // separators or ".." could point outside the destination folder; such
                             // parts are refused.
-                            if (!MappanBelul(celmappa, fff))
+                            if (!MappanBelul(celmappa, fajlnev))
                                 {
-                                throw new IOException("Destination file name is not inside the destination folder: " + fff);
+                                throw new IOException("Destination file name is not inside the destination folder: " + fajlnev);
                                 }
                             // An existing file with the same name is replaced, unless an earlier part
                             // of this batch has that name: then the part gets the next free name.
-                            if (szeptos.FindIndex(x => x.igazinev == szeptos[i].igazinev) < i)
+                            if (reszek.FindIndex(x => x.igazinev == reszek[i].igazinev) < i)
                                 {
-                                fff = CymemexCommonUtils.GetNextFileName(fff);
+                                fajlnev = CymemexCommonUtils.GetNextFileName(fajlnev);
                                 }
-                            File.Delete(fff);
-                            File.Move(szeptos[i].tmpnev, fff);
+                            File.Delete(fajlnev);
+                            File.Move(reszek[i].tmpnev, fajlnev);
                             // Each saved part is also archived next to its destination.
-                            ArchiveHandler(fff, _filedelnap, _lokallog);
+                            ArchiveHandler(fajlnev, _filedelnap, _lokallog);
                             if (_lokallog != null)
                                 {
-                                _lokallog.Info("Successful save. File: {0}", fff);
+                                _lokallog.Info("Successful save. File: {0}", fajlnev);
                                 }
                             }
-                        catch (Exception emssn)
+                        catch (Exception ex)
                             {
                             if (_lokallog != null)
                                 {
-                                _lokallog.Error("Unsuccessful save. Source file: {0} Destination file: {1} (Message: {2})", szeptos[i].tmpnev, fff, emssn.ToString());
+                                _lokallog.Error("Unsuccessful save. Source file: {0} Destination file: {1} (Message: {2})", reszek[i].tmpnev, fajlnev, ex.ToString());
                                 }
                             }
 
@@ -607,7 +606,7 @@ internal class CymemexImageBatchSplitter
                         {
                         File.Delete(Path.Combine(_processedFullName, Path.GetFileName(_sourcepdffile)));
                         }
-                    catch (Exception sfsdiz)
+                    catch (Exception)
                         {
                         }
                     try
@@ -618,11 +617,11 @@ internal class CymemexImageBatchSplitter
                             _lokallog.Info("Moving to processed folder. File: {0} Folder: {1}", Path.GetFileName(_sourcepdffile), _processedFullName);
                             }
                         }
-                    catch (Exception dddfz)
+                    catch (Exception ex)
                         {
                         if (_lokallog != null)
                             {
-                            _lokallog.Error("Moving did not succeed into processed folder. File: {0} Folder: {1} (Message: {2})", _sourcepdffile, _processedFullName, dddfz.ToString());
+                            _lokallog.Error("Moving did not succeed into processed folder. File: {0} Folder: {1} (Message: {2})", _sourcepdffile, _processedFullName, ex.ToString());
                             }
                         }
 
@@ -634,7 +633,7 @@ internal class CymemexImageBatchSplitter
                         {
                         File.Delete(Path.Combine(_processedFullName, Path.GetFileName(_sourcepdffile)));
                         }
-                    catch (Exception sfsdiz)
+                    catch (Exception)
                         {
                         }
                     try
@@ -645,11 +644,11 @@ internal class CymemexImageBatchSplitter
                             _lokallog.Error("There is no matching barcode. Moving to exception folder. File: {0} Folder: {1}", Path.GetFileName(_sourcepdffile), _processedFullName);
                             }
                         }
-                    catch (Exception dddfz)
+                    catch (Exception ex)
                         {
                         if (_lokallog != null)
                             {
-                            _lokallog.Error("There is no matching barcode. Moving did not succeed into exception folder. File: {0} Folder: {1} (Message: {2})", _sourcepdffile, _processedFullName, dddfz.ToString());
+                            _lokallog.Error("There is no matching barcode. Moving did not succeed into exception folder. File: {0} Folder: {1} (Message: {2})", _sourcepdffile, _processedFullName, ex.ToString());
                             }
                         }
                     }
@@ -662,7 +661,7 @@ internal class CymemexImageBatchSplitter
                 {
                     File.Delete(Path.Combine(_processedFullName, Path.GetFileName(_sourcepdffile)));
                 }
-                catch (Exception sfsdiz)
+                catch (Exception)
                 {
                 }
                 try
@@ -673,11 +672,11 @@ internal class CymemexImageBatchSplitter
                         _lokallog.Error("Opening unsuccessful. Moving to exception folder. File: {0} Folder: {1}", Path.GetFileName(_sourcepdffile), _processedFullName);
                     }
                 }
-                catch (Exception dddfz)
+                catch (Exception ex)
                 {
                     if (_lokallog != null)
                     {
-                        _lokallog.Error("Opening unsuccessful. Moving did not succeed into exception folder. File: {0} Folder: {1} (Message: {2})", _sourcepdffile, _processedFullName, dddfz.ToString());
+                        _lokallog.Error("Opening unsuccessful. Moving did not succeed into exception folder. File: {0} Folder: {1} (Message: {2})", _sourcepdffile, _processedFullName, ex.ToString());
                     }
                 }
                 }
@@ -685,31 +684,31 @@ internal class CymemexImageBatchSplitter
         else
             {
 
-            if (inputDocument != null || tif2 != null)
+            if (inputDocument != null || bementif != null)
             {
                 try
                 {
                     inputDocument.Dispose();
                 }
-                catch (Exception br)
+                catch (Exception)
                 {
                 }
                 try
                 {
-                    tif2.Dispose();
+                    bementif.Dispose();
                 }
-                catch (Exception br)
+                catch (Exception)
                 {
                 }
             }
 
-            for (i = 0; i < szeptos.Count; i++)
+            for (i = 0; i < reszek.Count; i++)
             {
                 try
                 {
-                    File.Delete(szeptos[i].tmpnev);
+                    File.Delete(reszek[i].tmpnev);
                 }
-                catch (Exception cxn)
+                catch (Exception)
                 {
                 }
             }
@@ -723,7 +722,7 @@ internal class CymemexImageBatchSplitter
             {
                 File.Delete(_workFullName);
             }
-            catch (Exception cuc)
+            catch (Exception)
             {
                 if (_lokallog != null)
                 {
@@ -743,7 +742,7 @@ internal class CymemexImageBatchSplitter
     }
 
     // https://stackoverflow.com/a/5843618
-    private static string ExportImage(PdfDictionary image, ref int count, string _elo, NLog.Logger napl)
+    private static string ExportImage(PdfDictionary image, ref int count, string _elo, NLog.Logger naplo)
     {
         // Starts empty so that a page with no usable image returns "", which means no barcode.
         string filename = ""; // nehogy ures return value
@@ -754,7 +753,7 @@ internal class CymemexImageBatchSplitter
         {
             filter = image.Elements.GetName("/Filter");
         }
-        catch (Exception ehbe)
+        catch (Exception)
         {
             filter = "";
         }
@@ -763,7 +762,7 @@ internal class CymemexImageBatchSplitter
         {
             classicFilter = image.Elements.GetArray("/Filter");
         }
-        catch (Exception er)
+        catch (Exception)
         {
             classicFilter = null;
         }
@@ -779,7 +778,7 @@ internal class CymemexImageBatchSplitter
             case "/BZip2Decode":
                 break;
             case "/DCTDecode":
-                filename = ExportJpegImage(image, ref count, _elo, napl);
+                filename = ExportJpegImage(image, ref count, _elo, naplo);
                 break;
          }
         }
@@ -789,7 +788,7 @@ internal class CymemexImageBatchSplitter
             {
                 if(classicFilter.Elements.Items.GetValue(hh).ToString().Equals("/DCTDecode"))
                 {
-                        filename = ExportJpegImage(image, ref count, _elo, napl);
+                        filename = ExportJpegImage(image, ref count, _elo, naplo);
                         break;
                 }
             }
@@ -803,7 +802,7 @@ internal class CymemexImageBatchSplitter
     // https://stackoverflow.com/a/5843618
     // https://stackoverflow.com/questions/4770884/extracting-contents-from-a-pdf-xobject-dctdecode-pdf-file
 
-    private static string ExportJpegImage(PdfDictionary image, ref int count, string _elo, NLog.Logger naplox)
+    private static string ExportJpegImage(PdfDictionary image, ref int count, string _elo, NLog.Logger naplo)
     {
         string filename = ""; // nehogy ures return value
 
@@ -821,22 +820,22 @@ internal class CymemexImageBatchSplitter
         {
             // An image that cannot be decoded (corrupt, or its DCT data behind another filter) is
             // logged and treated as no barcode on the page.
-            if (naplox != null)
+            if (naplo != null)
             {
-                naplox.Error("Image decode exception: {0} ", exim.Message);
+                naplo.Error("Image decode exception: {0} ", exim.Message);
             }
             ms.Dispose();
             return filename;
         }
 
-        filename = oldalolvas(img, _elo, naplox);
+        filename = oldalolvas(img, _elo, naplo);
         img.Dispose();
         ms.Dispose();
 
         return filename;
     }
 
-    private static string oldalolvas(Image kep, string _elo, NLog.Logger rlog)
+    private static string oldalolvas(Image kep, string _elo, NLog.Logger naplo)
     {
 
         IBarcodeInfo[] retr_val = null;
@@ -846,26 +845,26 @@ internal class CymemexImageBatchSplitter
         // The prefix is trimmed, but the barcode values are not.
         string v_elo = _elo.Trim();
 
-        BarcodeReader qrcode = new BarcodeReader();
+        BarcodeReader olvaso = new BarcodeReader();
 
-        qrcode.Settings.ScanDirection = ScanDirection.LeftToRight | ScanDirection.RightToLeft | ScanDirection.TopToBottom | ScanDirection.BottomToTop | ScanDirection.Angle45and135;
-        qrcode.Settings.ScanBarcodeTypes = BarcodeType.QR | BarcodeType.DataMatrix;
+        olvaso.Settings.ScanDirection = ScanDirection.LeftToRight | ScanDirection.RightToLeft | ScanDirection.TopToBottom | ScanDirection.BottomToTop | ScanDirection.Angle45and135;
+        olvaso.Settings.ScanBarcodeTypes = BarcodeType.QR | BarcodeType.DataMatrix;
         // Several codes per page are expected; the first one found whose value starts with the
         // prefix is returned.
-        qrcode.Settings.ExpectedBarcodes = 5;
+        olvaso.Settings.ExpectedBarcodes = 5;
 
-        qrcode.Settings.AutomaticRecognition = true;
+        olvaso.Settings.AutomaticRecognition = true;
 
         try
         {
             // A read failure is logged and treated as no barcode on the page.
-            retr_val = qrcode.ReadBarcodes(kep);
+            retr_val = olvaso.ReadBarcodes(kep);
                 }
         catch (Exception exar)
             {
-            if (rlog != null)
+            if (naplo != null)
                 {
-                    rlog.Error("ReadBarcodes exception: {0} ", exar.Message);
+                    naplo.Error("ReadBarcodes exception: {0} ", exar.Message);
                 }
             }
 
@@ -883,7 +882,7 @@ internal class CymemexImageBatchSplitter
             }
         }
 
-        qrcode.Dispose();
+        olvaso.Dispose();
 
         return vk;
     }
@@ -902,7 +901,7 @@ internal class CymemexImageBatchSplitter
         return teljes.StartsWith(alap, StringComparison.OrdinalIgnoreCase);
     }
 
-    public static void ArchiveHandler(string fullPath, int xnap, NLog.Logger uff)
+    public static void ArchiveHandler(string fullPath, int xnap, NLog.Logger naplo)
     {
         bool jo = true;
 
@@ -921,9 +920,9 @@ internal class CymemexImageBatchSplitter
                 {
                     Directory.CreateDirectory(mappa);
                 }
-                catch (Exception ahb)
+                catch (Exception ex)
                 {
-                    uff.Error("ArchiveHandler CreateDirectory: " + ahb.Message + " " + mappa);
+                    naplo.Error("ArchiveHandler CreateDirectory: " + ex.Message + " " + mappa);
                 }
             }
 
@@ -937,14 +936,14 @@ internal class CymemexImageBatchSplitter
                 {
                     File.Copy(fullPath, mappa);
                 }
-                catch (Exception ahbx)
+                catch (Exception ex)
                 {
                     jo = false;
-                    uff.Error("ArchiveHandler Copy: " + ahbx.Message + " " + mappa);
+                    naplo.Error("ArchiveHandler Copy: " + ex.Message + " " + mappa);
                 }
 
                 // Old archive files are only cleaned after a successful copy.
-                if (jo) { CymemexCommonUtils.DeleteHandler(mappa, xnap, uff); }
+                if (jo) { CymemexCommonUtils.DeleteHandler(mappa, xnap, naplo); }
             }
         }
     }

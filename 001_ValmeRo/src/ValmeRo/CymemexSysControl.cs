@@ -61,8 +61,8 @@ public class CymemexSysControl
 
             // If the path uses alternating separators, handle that
 
-            int iαβ = path.IndexOf(sw, System.StringComparison.Ordinal);   // respects Unicode characters
-            if (iαβ >= 0)
+            int ialt = path.IndexOf(sw, System.StringComparison.Ordinal);   // respects Unicode characters
+            if (ialt >= 0)
             {
                 return path + sw;
             }
@@ -99,7 +99,7 @@ public class CymemexSysControl
     /// </summary>
     public static string SubFolderMaker(string vmi ,string szulo , string told)
     {
-        string xksrkoe;
+        string sreturn;
         string xpathp = vmi.Trim();
         if (xpathp.Length==0)       // rendes, nincs eloirva pathban nehol // olyan nincs, hogy "" , ez mindig tartalmaz valamit
         {
@@ -126,7 +126,7 @@ public class CymemexSysControl
         }
         if (xpathp.Length != 0)
         {
-            xksrkoe = xpathp;
+            sreturn = xpathp;
             // ha mar tartalmaz valami pathot a modul
             if (!Directory.Exists(xpathp))
             {
@@ -136,15 +136,15 @@ public class CymemexSysControl
                 }
                 catch (Exception)
                 {
-                    xksrkoe = "";
+                    sreturn = "";
                 }
             }
         }
         else
         {
-            xksrkoe = "";
+            sreturn = "";
         }
-        return xksrkoe;
+        return sreturn;
     }
 
     /// <summary>
@@ -420,8 +420,8 @@ public class CymemexSysControl
         /// Check if exists already
         if (filealapu)
         {
-            bool bki = false;
-            string akif = "";
+            bool bazonos = false;
+            string celfajl = "";
             using (SHA1CryptoServiceProvider SHA1 = new SHA1CryptoServiceProvider())
             {
                 //https://www.computerhope.com/folder.htm
@@ -436,7 +436,7 @@ public class CymemexSysControl
 
 
                 tpath = null;
-                string sáblon = BitConverter.ToString(SHA1.ComputeHash(dll)).Replace("-", string.Empty);
+                string beagyazotthash = BitConverter.ToString(SHA1.ComputeHash(dll)).Replace("-", string.Empty);
                 if (!CymemexSysControl.IsServerVersion())
                 {
                     tpath = Path.GetTempPath() + @"\mssrv\";
@@ -458,32 +458,32 @@ public class CymemexSysControl
                     }
                 }
                 // a vegso meghajtonap atvivendo file
-                akif = tpath + @"\" + fileName;
+                celfajl = tpath + @"\" + fileName;
 
-                if (File.Exists(akif))
+                if (File.Exists(celfajl))
                 {
-                    byte[] tengelyikatali = File.ReadAllBytes(akif);
-                    string hmmm = BitConverter.ToString(SHA1.ComputeHash(tengelyikatali)).Replace("-", string.Empty);
-                    if (sáblon == hmmm)
+                    byte[] fajlbajtok = File.ReadAllBytes(celfajl);
+                    string fajlhash = BitConverter.ToString(SHA1.ComputeHash(fajlbajtok)).Replace("-", string.Empty);
+                    if (beagyazotthash == fajlhash)
                     {   // van es ugyanaz
-                        bki = true;
+                        bazonos = true;
                     }
                     else
                     {   // van de nem azonos
-                        bki = false;
+                        bazonos = false;
                     }
                 }
                 else
                 {
-                    bki = false;
+                    bazonos = false;
                 }
             }
             // kell az ujjat irni fel
-            if (!bki)
+            if (!bazonos)
             {
                 try
                 {
-                    File.Delete(akif);
+                    File.Delete(celfajl);
                 }
                 catch (Exception)
                 {
@@ -491,7 +491,7 @@ public class CymemexSysControl
                 try
                 {
 
-                    File.WriteAllBytes(akif, dll);
+                    File.WriteAllBytes(celfajl, dll);
                 }
                 catch (Exception)
                 {
@@ -510,15 +510,15 @@ public class CymemexSysControl
                 // ha nem tudta irni akkor raerakerdezunk, mert onelkul nem fog menni
                 // nem lehet irni?
             }
-            if (File.Exists(akif))
+            if (File.Exists(celfajl))
             {
                 // van file csak betolteskor, ha volt kihagyos, leiratasoknal hianyzott resz, akkor nem tolti be
-                ass = Assembly.LoadFile(akif);
+                ass = Assembly.LoadFile(celfajl);
                 // Unlike the byte load, this Add has no catch. Loading the same file-based DLL
                 // twice throws here.
                 dic.Add(ass.FullName, ass);
-                dicfile.Add(ass.FullName, akif);
-                File.SetAttributes(akif, File.GetAttributes(akif) | FileAttributes.Hidden);
+                dicfile.Add(ass.FullName, celfajl);
+                File.SetAttributes(celfajl, File.GetAttributes(celfajl) | FileAttributes.Hidden);
             }
         }
         eveloger.Dispose();

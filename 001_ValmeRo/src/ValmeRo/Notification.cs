@@ -24,14 +24,14 @@ namespace ValmeRo {
         List<string> fajlok;
 
 
-        public Notification(string _szerver, int _port, string _usr, string _passw, string _feladoxxx,
+        public Notification(string _szerver, int _port, string _usr, string _passw, string _feladocim,
             string _tcim, int _nagysor, string _konyvt, bool _newfilesonly, Logger logparam, CymemexTaskControl _controll) {
             this._smptserver = _szerver;
             this._smtpport = _port;
             this._smtpuser = _usr;
             this._smtppassword = _passw;
             this._cimzett = _tcim;
-            this._felado = _feladoxxx;
+            this._felado = _feladocim;
             this._maxlevelsor = _nagysor;
             this._workdir = _konyvt;
             this._lokallog = logparam;
@@ -53,45 +53,45 @@ namespace ValmeRo {
             elkuld("Test message from Cymemex DDC Software");
         }
         private void elkuld(string uzenet) {
-            SmtpClient levelhelyek = new SmtpClient();
-            levelhelyek.Port = this._smtpport;
-            levelhelyek.Host = this._smptserver;
-            levelhelyek.Timeout = 10000;
-            levelhelyek.DeliveryMethod = SmtpDeliveryMethod.Network;
-            levelhelyek.UseDefaultCredentials = false;
-            levelhelyek.Credentials = new NetworkCredential(_smtpuser, _smtppassword);
-            var levelcim = new MailMessage(_felado, _cimzett, "Report on unprocessed image files " + DateTime.Now.ToString(), uzenet);
-            levelcim.BodyEncoding = UTF8Encoding.UTF8;
-            levelcim.DeliveryNotificationOptions = DeliveryNotificationOptions.OnFailure;
+            SmtpClient levelkuldo = new SmtpClient();
+            levelkuldo.Port = this._smtpport;
+            levelkuldo.Host = this._smptserver;
+            levelkuldo.Timeout = 10000;
+            levelkuldo.DeliveryMethod = SmtpDeliveryMethod.Network;
+            levelkuldo.UseDefaultCredentials = false;
+            levelkuldo.Credentials = new NetworkCredential(_smtpuser, _smtppassword);
+            var level = new MailMessage(_felado, _cimzett, "Report on unprocessed image files " + DateTime.Now.ToString(), uzenet);
+            level.BodyEncoding = UTF8Encoding.UTF8;
+            level.DeliveryNotificationOptions = DeliveryNotificationOptions.OnFailure;
             try {
-                levelhelyek.Send(levelcim);
+                levelkuldo.Send(level);
             } finally {
-                levelcim.Dispose();
-                levelhelyek.Dispose();
+                level.Dispose();
+                levelkuldo.Dispose();
             }
         }
         private void levelez() {
             int a, nmb = 0;
-            string string_mappa;
-            string _publikus = "Cymemex DDC Software - Report of unprocessed image files" + Environment.NewLine;
-            _publikus += "----------------------------------------------------------------------" + Environment.NewLine;
-            _publikus += "Date:             " + DateTime.Now.ToString() + " (" + (TimeZone.CurrentTimeZone.IsDaylightSavingTime(DateTime.Now) ? TimeZone.CurrentTimeZone.DaylightName : TimeZone.CurrentTimeZone.StandardName) + ")" + Environment.NewLine;
-            _publikus += "Server:           " + Environment.MachineName + Environment.NewLine;
-            _publikus += "Exception folder: " + Path.GetDirectoryName(fajlok[0]) + Environment.NewLine + Environment.NewLine;
+            string fajlnev;
+            string _levelszoveg = "Cymemex DDC Software - Report of unprocessed image files" + Environment.NewLine;
+            _levelszoveg += "----------------------------------------------------------------------" + Environment.NewLine;
+            _levelszoveg += "Date:             " + DateTime.Now.ToString() + " (" + (TimeZone.CurrentTimeZone.IsDaylightSavingTime(DateTime.Now) ? TimeZone.CurrentTimeZone.DaylightName : TimeZone.CurrentTimeZone.StandardName) + ")" + Environment.NewLine;
+            _levelszoveg += "Server:           " + Environment.MachineName + Environment.NewLine;
+            _levelszoveg += "Exception folder: " + Path.GetDirectoryName(fajlok[0]) + Environment.NewLine + Environment.NewLine;
 
             for (a = 0; a < fajlok.Count; a++) {
-                string_mappa = Path.GetFileName(fajlok[a]);
-                _publikus += string_mappa + Environment.NewLine;
+                fajlnev = Path.GetFileName(fajlok[a]);
+                _levelszoveg += fajlnev + Environment.NewLine;
                 nmb++;
                 if (nmb == _maxlevelsor) {
-                    elkuld(_publikus);
-                    _publikus = "";
+                    elkuld(_levelszoveg);
+                    _levelszoveg = "";
                     nmb = 0;
                 }
             }
-            if (_publikus.Length != 0) {
-                elkuld(_publikus);
-                _publikus = "";
+            if (_levelszoveg.Length != 0) {
+                elkuld(_levelszoveg);
+                _levelszoveg = "";
                 nmb = 0;
             }
         }
@@ -105,12 +105,12 @@ namespace ValmeRo {
             var fileek = d.GetFiles("*.pdf");
             fajlok.Clear();
             foreach (var fajl in fileek) {
-                string pel = fajl.FullName;
+                string teljesnev = fajl.FullName;
                 if (_mindenfajltkuld) {
-                    fajlok.Add(pel);
+                    fajlok.Add(teljesnev);
                 } else {
-                    if (!File.Exists(Path.ChangeExtension(pel, ".sent"))) {
-                        fajlok.Add(pel);
+                    if (!File.Exists(Path.ChangeExtension(teljesnev, ".sent"))) {
+                        fajlok.Add(teljesnev);
                     }
                 }
             }

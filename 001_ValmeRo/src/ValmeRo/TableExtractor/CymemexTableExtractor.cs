@@ -123,7 +123,7 @@ namespace ValmeRo.TableExtractor
         {
             OcuError hiba = OcuError.NO_Error;
             string bemenetifajl;
-            string dirname;
+            string celutvonal;
             List<int> lista = new List<int>();
             List<string> hibastatisztika = new List<string>();
             FREngine.IntsCollection includedPages = null;
@@ -131,23 +131,23 @@ namespace ValmeRo.TableExtractor
 
             // Folder creation errors are ignored here. They only surface later as export or move
             // failures.
-            dirname = CymemexCommonUtils.FolderConversion(imagePath, watchpathroot, celmapparoot);
-            if (!Directory.Exists(dirname))
+            celutvonal = CymemexCommonUtils.FolderConversion(imagePath, watchpathroot, celmapparoot);
+            if (!Directory.Exists(celutvonal))
             {
                 try
                 {
-                    Directory.CreateDirectory(dirname);
+                    Directory.CreateDirectory(celutvonal);
                 }
                 catch (Exception ex)
                 {
                 }
             }
-            dirname = CymemexCommonUtils.FolderConversion(imagePath, watchpathroot, manualmapparoot);
-            if (!Directory.Exists(dirname))
+            celutvonal = CymemexCommonUtils.FolderConversion(imagePath, watchpathroot, manualmapparoot);
+            if (!Directory.Exists(celutvonal))
             {
                 try
                 {
-                    Directory.CreateDirectory(dirname);
+                    Directory.CreateDirectory(celutvonal);
                 }
                 catch (Exception ex)
                 {
@@ -327,22 +327,22 @@ namespace ValmeRo.TableExtractor
 
                             if (lista.Count > 0)
                             {
-                                foreach (int gyu in lista)
+                                foreach (int oldalszam in lista)
                                 {
                                     clearStatistics();
                                     // Page numbers from GetPageRanges are used directly as
                                     // zero-based indexes into document.Pages, and the report
                                     // prints them plus one. For example, list value 0 is reported
                                     // as page 1.
-                                    calculateStatisticsForLayout(document.Pages[gyu].Layout);
-                                    Single lora = gethibaertek();
-                                    string caactual = (gyu + 1).ToString().PadRight(10) +
+                                    calculateStatisticsForLayout(document.Pages[oldalszam].Layout);
+                                    Single hibaertek = gethibaertek();
+                                    string statisztikasor = (oldalszam + 1).ToString().PadRight(10) +
                                         tablak.ToString().PadRight(10) +
                                         allSymbolsCount.ToString().PadRight(10) +
                                         suspiciousSymbolsCount.ToString().PadRight(10) +
                                         unrecognizedSymbolsCount.ToString().PadRight(15) +
-                                        lora.ToString("0.00");
-                                    hibastatisztika.Add(caactual);
+                                        hibaertek.ToString("0.00");
+                                    hibastatisztika.Add(statisztikasor);
                                     if (tablak == 0)
                                     {
                                         kulddaopdf = true;
@@ -351,7 +351,7 @@ namespace ValmeRo.TableExtractor
                                     // gethibaertek, and an equal value also sends the file to
                                     // manual review. A threshold of 0 therefore sends every
                                     // document with a page list to manual review.
-                                    if (_manualthreshold <= lora)
+                                    if (_manualthreshold <= hibaertek)
                                     {
                                         kulddaopdf = true;
                                     }
@@ -369,13 +369,13 @@ namespace ValmeRo.TableExtractor
                                     clearStatistics();
                                     calculateStatisticsForLayout(document.Pages[i].Layout);
                                     Single hibaertek = gethibaertek();
-                                    string caactual = (i + 1).ToString().PadRight(10) +
+                                    string statisztikasor = (i + 1).ToString().PadRight(10) +
                                         tablak.ToString().PadRight(10) +
                                         allSymbolsCount.ToString().PadRight(10) +
                                         suspiciousSymbolsCount.ToString().PadRight(10) +
                                         unrecognizedSymbolsCount.ToString().PadRight(15) +
                                         hibaertek.ToString("0.00");
-                                    hibastatisztika.Add(caactual);
+                                    hibastatisztika.Add(statisztikasor);
                                 }
 
                             }
@@ -386,8 +386,8 @@ namespace ValmeRo.TableExtractor
                         {
                             if (!kulddaopdf)
                             {
-                                dirname = CymemexCommonUtils.FolderConversion(imagePath, watchpathroot, celmapparoot) + Path.GetFileName(imagePath);
-                                dirname = Path.ChangeExtension(dirname, ".xlsx");
+                                celutvonal = CymemexCommonUtils.FolderConversion(imagePath, watchpathroot, celmapparoot) + Path.GetFileName(imagePath);
+                                celutvonal = Path.ChangeExtension(celutvonal, ".xlsx");
 
                                 FREngine.XLExportParams XLParams = engineLoader.Engine.CreateXLExportParams();
 
@@ -399,11 +399,11 @@ namespace ValmeRo.TableExtractor
 
                                 try
                                 {
-                                    _lokallog.Info("XLSX export: {0}", dirname);
-                                    document.Export(dirname, FREngine.FileExportFormatEnum.FEF_XLSX, XLParams);
+                                    _lokallog.Info("XLSX export: {0}", celutvonal);
+                                    document.Export(celutvonal, FREngine.FileExportFormatEnum.FEF_XLSX, XLParams);
                                     // The return value is ignored here, so a failed rights change
                                     // does not fail the export.
-                                    DoAccesRuleFile(dirname);
+                                    DoAccesRuleFile(celutvonal);
                                 }
                                 catch (Exception e)
                                 {
@@ -415,14 +415,14 @@ namespace ValmeRo.TableExtractor
 
                                 if (hiba == OcuError.NO_Error)
                                 {
-                                    dirname = Path.ChangeExtension(dirname, ".txt");
+                                    celutvonal = Path.ChangeExtension(celutvonal, ".txt");
                                     try
                                     {
                                         // AppendAllLines adds to an existing report. Reprocessing
                                         // a file with the same name adds a new timestamped block
                                         // under the old one.
-                                        File.AppendAllLines(dirname, hibastatisztika);
-                                        DoAccesRuleFile(dirname);
+                                        File.AppendAllLines(celutvonal, hibastatisztika);
+                                        DoAccesRuleFile(celutvonal);
                                     }
                                     catch (Exception e)
                                     {
@@ -436,20 +436,19 @@ namespace ValmeRo.TableExtractor
                             else
                             {
 
-                                dirname = CymemexCommonUtils.FolderConversion(imagePath, watchpathroot, manualmapparoot) + Path.GetFileName(imagePath);
-                                dirname = Path.ChangeExtension(dirname, ".tmp");
+                                celutvonal = CymemexCommonUtils.FolderConversion(imagePath, watchpathroot, manualmapparoot) + Path.GetFileName(imagePath);
+                                celutvonal = Path.ChangeExtension(celutvonal, ".tmp");
                                 try
                                 {
-                                    foreach (var gyu in document.Pages)
+                                    foreach (FREngine.FRPage oldal in document.Pages)
                                     {
-                                        var gyu2 = (FREngine.FRPage)gyu;
                                         // Two upside-down rotations bring each page image back to
                                         // its starting orientation before the pages are saved to
                                         // the folder.
-                                        gyu2.ImageDocument.Transform(FREngine.RotationTypeEnum.RT_Upsidedown, false, false);
-                                        gyu2.ImageDocument.Transform(FREngine.RotationTypeEnum.RT_Upsidedown, false, false);
+                                        oldal.ImageDocument.Transform(FREngine.RotationTypeEnum.RT_Upsidedown, false, false);
+                                        oldal.ImageDocument.Transform(FREngine.RotationTypeEnum.RT_Upsidedown, false, false);
                                     }
-                                    document.SaveToFolder(dirname);
+                                    document.SaveToFolder(celutvonal);
                                 }
                                 catch (Exception e)
                                 {
@@ -461,10 +460,10 @@ namespace ValmeRo.TableExtractor
                                 {
                                     // This is the only place where a rights failure stops the
                                     // flow: the .tmp folder is then left in place and not zipped.
-                                    if (!DoAccesRuleAllFilesInFolder(dirname))
+                                    if (!DoAccesRuleAllFilesInFolder(celutvonal))
                                     {
                                         hiba = OcuError.Err_AccessRule;
-                                        _lokallog.Error("OCR documentummappa access rule beallitas hiba {0}", dirname);
+                                        _lokallog.Error("OCR documentummappa access rule beallitas hiba {0}", celutvonal);
 
                                     }
                                 }
@@ -478,9 +477,9 @@ namespace ValmeRo.TableExtractor
                                         // File.Delete does not throw when the file is missing.
                                         // CreateFromDirectory throws if the target .cor file
                                         // already exists, so an old archive is removed first.
-                                        File.Delete(Path.ChangeExtension(dirname, ".cor"));
-                                        ZipFile.CreateFromDirectory(dirname, Path.ChangeExtension(dirname, ".cor"));
-                                        DoAccesRuleFile(Path.ChangeExtension(dirname, ".cor"));
+                                        File.Delete(Path.ChangeExtension(celutvonal, ".cor"));
+                                        ZipFile.CreateFromDirectory(celutvonal, Path.ChangeExtension(celutvonal, ".cor"));
+                                        DoAccesRuleFile(Path.ChangeExtension(celutvonal, ".cor"));
                                     }
                                     catch (Exception e)
                                     {
@@ -494,7 +493,7 @@ namespace ValmeRo.TableExtractor
                                     // own.
                                     try
                                     {
-                                        Directory.Delete(dirname, true);
+                                        Directory.Delete(celutvonal, true);
                                     }
                                     catch (Exception e)
                                     {
@@ -518,20 +517,20 @@ namespace ValmeRo.TableExtractor
 
                             if (hiba == OcuError.NO_Error)
                             {
-                                dirname = CymemexCommonUtils.FolderConversion(bemenetifajl, watchpathroot, processedmapparoot) + Path.GetFileName(bemenetifajl);
-                                dirname = Path.ChangeExtension(dirname, Path.GetExtension(imagePath));
+                                celutvonal = CymemexCommonUtils.FolderConversion(bemenetifajl, watchpathroot, processedmapparoot) + Path.GetFileName(bemenetifajl);
+                                celutvonal = Path.ChangeExtension(celutvonal, Path.GetExtension(imagePath));
                                 try
                                 {
                                     // File.Move throws when the target exists, so an earlier
                                     // processed file with the same name is replaced.
-                                    File.Delete(dirname);
-                                    File.Move(bemenetifajl, dirname);
-                                    DoAccesRuleFile(dirname);
+                                    File.Delete(celutvonal);
+                                    File.Move(bemenetifajl, celutvonal);
+                                    DoAccesRuleFile(celutvonal);
                                     // The moved file keeps its original timestamp unless it is
                                     // reset here, so the last-write time is set to the moment of
                                     // the move before DeleteHandler receives the day count.
-                                    File.SetLastWriteTime(dirname, DateTime.Now);
-                                    CymemexCommonUtils.DeleteHandler(dirname, tornapok, _lokallog);
+                                    File.SetLastWriteTime(celutvonal, DateTime.Now);
+                                    CymemexCommonUtils.DeleteHandler(celutvonal, tornapok, _lokallog);
                                 }
                                 catch (Exception ex)
                                 {
@@ -545,13 +544,13 @@ namespace ValmeRo.TableExtractor
                             // On any failure, also one of the export, zip, folder delete or processed
                             // move, the renamed source goes to the error folder under its own name,
                             // replacing any file already there. No access rule is set on it.
-                            dirname = CymemexCommonUtils.FolderConversion(bemenetifajl, watchpathroot, errormapparoot) + Path.GetFileName(bemenetifajl);
-                            dirname = Path.ChangeExtension(dirname, Path.GetExtension(imagePath));
+                            celutvonal = CymemexCommonUtils.FolderConversion(bemenetifajl, watchpathroot, errormapparoot) + Path.GetFileName(bemenetifajl);
+                            celutvonal = Path.ChangeExtension(celutvonal, Path.GetExtension(imagePath));
                             try
                             {
-                                _lokallog.Error("Fajl exception mappaba hiba: {0}", dirname);
-                                File.Delete(dirname);
-                                File.Move(bemenetifajl, dirname);
+                                _lokallog.Error("Fajl exception mappaba hiba: {0}", celutvonal);
+                                File.Delete(celutvonal);
+                                File.Move(bemenetifajl, celutvonal);
 
                             }
                             catch (Exception ex)
