@@ -52,12 +52,12 @@ namespace AlnoLio
     /// Must be called before the form is shown, because mgjelenik acts on these values as soon as
     /// the dialog appears.
     /// </summary>
-    public void beallitas(string szkennerneve, String profilpathhh, String profilneve,Job aktualisjob, string aktivmappa
+    public void beallitas(string szkennerneve, String profilpath, String profilneve,Job aktualisjob, string aktivmappa
         ,int uzm,int maxfel,string elobc,string tesztelobc,int transi)
     {
      _directoryForImages=aktivmappa;
      _scanprofilnev=profilneve;
-     _scanprofilpath=profilpathhh;
+     _scanprofilpath=profilpath;
      // Full profile file path, e.g. path "C:\P" and name "A" give "C:\P\A.ocf".
      _scanprofilminden=_scanprofilpath+"\\"+_scanprofilnev+".ocf";
             _aktjob =aktualisjob;
@@ -120,11 +120,11 @@ namespace AlnoLio
                 _currentDevice.Open();
             if (_currentDevice.State == DeviceState.Open)
             {
-                 ImageScannerProfileName f3_2 = new ImageScannerProfileName();
-                 f3_2.pth = _scanprofilpath + "\\";
-                if (f3_2.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+                 ImageScannerProfileName nevablak = new ImageScannerProfileName();
+                 nevablak.pth = _scanprofilpath + "\\";
+                if (nevablak.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                 {
-                    _rets=f3_2.ProfilNeve;
+                    _rets=nevablak.ProfilNeve;
                     // The dialog has refused a name whose profile exists in this folder.
                     using (FileStream stream = new FileStream(_scanprofilpath+"\\"+_rets+".ocf", FileMode.Create, FileAccess.Write))
                     {
@@ -132,7 +132,7 @@ namespace AlnoLio
                         }
                     }
                 else System.Windows.Forms.MessageBox.Show("Nothing saved.");
-                f3_2.Dispose();
+                nevablak.Dispose();
             }
             szepenzar();
             this.Close();
@@ -393,7 +393,8 @@ private bool OpenDeviceManager()
                     { System.Windows.Forms.MessageBox.Show("The selected scanner driver doesn't support TIFF format.", "Error", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Hand); }
 
                     try
-                    { _currentDevice.SetResolution((float)_aktjob.resolution, (float)_aktjob.resolution); }
+                    { _currentDevice.SetResolution(_aktjob.resolution, _aktjob.resolution);
+ }
                     catch(Exception)
                     {   System.Windows.Forms.MessageBox.Show("Couldn't set scanner resolution.", "Error", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Hand);  }
 
@@ -525,13 +526,13 @@ private bool OpenDeviceManager()
     {
         // Extension follows the transfer format: Tiff gives "tif", Jfif gives "jpg", anything else
         // "bmp".
-        string gg="bmp";
+        string kiterjesztes="bmp";
         switch(e.FileFormat)
         {
-            case TwainImageFileFormat.Tiff:    gg="tif";break;
-            case TwainImageFileFormat.Jfif:    gg="jpg";break;
+            case TwainImageFileFormat.Tiff:    kiterjesztes="tif";break;
+            case TwainImageFileFormat.Jfif:    kiterjesztes="jpg";break;
         }
-        int kackiszan=0;
+        int szamlalo=0;
             String be="";
             try
             {
@@ -543,16 +544,16 @@ private bool OpenDeviceManager()
             {   be = "";   }
 
             try
-            { kackiszan = Int32.Parse(be);}
+            { szamlalo = Int32.Parse(be);}
             catch (Exception)
-            {   kackiszan=0;   }
+            {   szamlalo=0;   }
         // Set image file name.
-        e.Filename = Path.Combine(_directoryForImages, String.Format("SCN{0:D5}.{1}", kackiszan, gg));
+        e.Filename = Path.Combine(_directoryForImages, String.Format("SCN{0:D5}.{1}", szamlalo, kiterjesztes));
 
             // The counter is advanced before the page is written, e.g. 42 gives SCN00042.tif and
             // stores 43; past 99999 the name simply grows longer.
-            kackiszan++;
-            System.IO.File.WriteAllText(_directoryForImages + "\\counter.txt", kackiszan.ToString());
+            szamlalo++;
+            System.IO.File.WriteAllText(_directoryForImages + "\\counter.txt", szamlalo.ToString());
         }
 
         private void device_ImageAcquired(object sender, ImageAcquiredEventArgs e)

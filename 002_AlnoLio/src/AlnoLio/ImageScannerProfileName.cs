@@ -75,19 +75,18 @@ namespace AlnoLio
 
         private void buttonOK_Click(object sender, EventArgs e)
         {
-            bool error;
+            bool ervenyes;
             string szoveg = "";
 
-            // Despite its name, this flag stays true only while the entry is valid.
-            error=true;
+            ervenyes=true;
 
             // The pattern allows no spaces, so the Trim below never changes an accepted name.
             Regex r = new Regex("^[a-zA-Z0-9]*$");
             if (!r.IsMatch(textprofil.Text))     //allowed characters
             {
-                error = false;
+                ervenyes = false;
             }
-            if (error)
+            if (ervenyes)
             {
                 try
                 {
@@ -97,11 +96,11 @@ namespace AlnoLio
                 }
                 catch (Exception)
                 {
-                    error = false;
+                    ervenyes = false;
                 }
 
             }
-            if (error)      //the profile file name
+            if (ervenyes)      //the profile file name
             {
                 if (xmode == 1)
                 {
@@ -118,10 +117,10 @@ namespace AlnoLio
                 // entry is accepted.
                 if ((System.IO.File.Exists(szoveg)) && (xmode != 1942))
                 {
-                    error = false;
+                    ervenyes = false;
                 }
             }
-            if (error)     //the profile is OK
+            if (ervenyes)     //the profile is OK
             {
                 ProfilNeve = textprofil.Text.Trim();
                 DialogResult = DialogResult.OK;

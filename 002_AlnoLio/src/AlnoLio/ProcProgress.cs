@@ -43,9 +43,9 @@ namespace AlnoLio
         {
             pb.Value = i;
         }
-        public void mutatja(string xxx)
+        public void mutatja(string szoveg)
     {
-      timelabel.Text = xxx;
+      timelabel.Text = szoveg;
       timelabel.Update();
     }
 

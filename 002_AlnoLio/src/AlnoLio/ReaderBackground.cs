@@ -31,8 +31,8 @@ namespace AlnoLio
         System.Threading.Tasks.Task munka4 = null;
         System.Timers.Timer aTimer;
         string watchpath;
-        string _prefixAHB;
-        string _testprefixAHB;
+        string _prefix;
+        string _testprefix;
         System.IO.FileSystemWatcher watcher = null;
         int maksztask;
         /// <summary>
@@ -52,8 +52,8 @@ namespace AlnoLio
             InitializeComponent();
             watchpath = ValmeRo.CymemexSysControl.PathAddBackslash(spth);
             maksztask = maksztaszk;
-            _prefixAHB = prfx;
-            _testprefixAHB = testprfx;
+            _prefix = prfx;
+            _testprefix = testprfx;
             w_x = win_x;
             w_y = win_y;
             kepsor = new Queue();
@@ -78,27 +78,27 @@ namespace AlnoLio
         /// </summary>
         private void filltif(int readermode)
         {
-            int ppp;
-            string fajlexport;
-            string vanvettzovfajl;
-            string[] files10 = System.IO.Directory.GetFiles(watchpath, "SCN*.tif");
-            for (ppp = 0; ppp < files10.Length; ppp++)
+            int i;
+            string kepfajl;
+            string txtfajl;
+            string[] fajlok = System.IO.Directory.GetFiles(watchpath, "SCN*.tif");
+            for (i = 0; i < fajlok.Length; i++)
             {
-                fajlexport = files10[ppp];
+                kepfajl = fajlok[i];
                 // A .txt beside an image means it was already read, even if the .txt is empty.
                 // Mode 2 therefore skips those images.
                 if (readermode == 2)
                 {
-                    vanvettzovfajl = System.IO.Path.GetFileNameWithoutExtension(fajlexport);
-                    vanvettzovfajl += ".txt";
-                    if (System.IO.File.Exists(watchpath + vanvettzovfajl) == false)
+                    txtfajl = System.IO.Path.GetFileNameWithoutExtension(kepfajl);
+                    txtfajl += ".txt";
+                    if (System.IO.File.Exists(watchpath + txtfajl) == false)
                     {
-                        AddScnImage(System.IO.Path.GetFileName(files10[ppp]));
+                        AddScnImage(System.IO.Path.GetFileName(fajlok[i]));
                     }
                 }
                 if (readermode == 1)
                 {
-                    AddScnImage(System.IO.Path.GetFileName(files10[ppp]));
+                    AddScnImage(System.IO.Path.GetFileName(fajlok[i]));
                 }
             }
         }
@@ -108,36 +108,36 @@ namespace AlnoLio
         /// </summary>
         public int GetQLen()
         {
-            int per = 0;
+            int futo = 0;
             if (munka1 != null)
             {
                 if (munka1.Status == TaskStatus.Running)
                 {
-                    per++;
+                    futo++;
                 }
             }
             if (munka2 != null)
             {
                 if (munka2.Status == TaskStatus.Running)
                 {
-                    per++;
+                    futo++;
                 }
             }
             if (munka3 != null)
             {
                 if (munka3.Status == TaskStatus.Running)
                 {
-                    per++;
+                    futo++;
                 }
             }
             if (munka4 != null)
             {
                 if (munka4.Status == TaskStatus.Running)
                 {
-                    per++;
+                    futo++;
                 }
             }
-            return per + kepsor.Count;
+            return futo + kepsor.Count;
         }
 
         /// <summary>
@@ -335,7 +335,7 @@ namespace AlnoLio
                 if (filetoproc.Length > 0)
                 {
                     // filetoproc is a local variable, so each task captures its own file name.
-                    k = new Task(() => imagetobctxt(watchpath + filetoproc, _prefixAHB));
+                    k = new Task(() => imagetobctxt(watchpath + filetoproc, _prefix));
                     k.Start();
                 }
             }
@@ -366,16 +366,16 @@ namespace AlnoLio
         {
             AddScnImage(e.Name);
         }
-        private void AddScnImage(string file10)
+        private void AddScnImage(string fajlnev)
         {
             // Duplicates are checked only against names still waiting. A name that was already
             // taken by a worker can be queued again. The watcher, the startup scan and the timer
             // use the queue from their own threads.
             lock (kepsor)
             {
-                if (kepsor.Contains(file10)==false)
+                if (kepsor.Contains(fajlnev)==false)
                 {
-                    kepsor.Enqueue(file10);
+                    kepsor.Enqueue(fajlnev);
                 }
             }
         }
@@ -429,15 +429,14 @@ namespace AlnoLio
         }
         private static string bccleaner(string bestr)
         {
-            int cleanerei; 
-            string inputs = bestr;
+            int i;
             StringBuilder sb = new StringBuilder();
-            for (cleanerei = 0; cleanerei < inputs.Length; cleanerei++)
+            for (i = 0; i < bestr.Length; i++)
             {
-                if (inputs[cleanerei] >= 32 || inputs[cleanerei] == '\n' ||
-                inputs[cleanerei] == '\r' || inputs[cleanerei] == '\t')
+                if (bestr[i] >= 32 || bestr[i] == '\n' ||
+                bestr[i] == '\r' || bestr[i] == '\t')
                 {
-                    sb.Append(inputs[cleanerei]);
+                    sb.Append(bestr[i]);
                 }
             }
             string s2 = sb.ToString();
@@ -501,15 +500,15 @@ namespace AlnoLio
             {
                 if (bitmapp != null)
                 {
-                    BarcodeReader bramin = new BarcodeReader();
+                    BarcodeReader olvaso = new BarcodeReader();
                     // Only Code128 and Code39 are looked for. Results below 95 confidence are not
                     // returned.
-                    bramin.Settings.ScanDirection = ScanDirection.Horizontal | ScanDirection.Vertical | ScanDirection.Angle45and135;
-                    bramin.Settings.ScanBarcodeTypes = BarcodeType.Code128 | BarcodeType.Code39;
-                    bramin.Settings.ExpectedBarcodes = 5;
-                    bramin.Settings.ScanInterval = 5;
-                    bramin.Settings.AutomaticRecognition = true;
-                    bramin.Settings.MinConfidence = 95;
+                    olvaso.Settings.ScanDirection = ScanDirection.Horizontal | ScanDirection.Vertical | ScanDirection.Angle45and135;
+                    olvaso.Settings.ScanBarcodeTypes = BarcodeType.Code128 | BarcodeType.Code39;
+                    olvaso.Settings.ExpectedBarcodes = 5;
+                    olvaso.Settings.ScanInterval = 5;
+                    olvaso.Settings.AutomaticRecognition = true;
+                    olvaso.Settings.MinConfidence = 95;
                     // The GDI+ bitmap is saved to BMP in memory so the barcode codec can decode it
                     // as a VintasoftBitmap.
                     MemoryStream ms = new MemoryStream();
@@ -520,7 +519,7 @@ namespace AlnoLio
                     try
                     {
                         // A read failure counts as no barcode, so the .txt file is still written.
-                        inpbc = bramin.ReadBarcodes(segment);
+                        inpbc = olvaso.ReadBarcodes(segment);
                     }
                     catch (Exception)
                     {
@@ -546,7 +545,7 @@ namespace AlnoLio
                             }
                         }
                     }
-                    bramin.Dispose();
+                    olvaso.Dispose();
                 }
             }
             try

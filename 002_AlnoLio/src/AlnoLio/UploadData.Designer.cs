@@ -83,7 +83,7 @@ namespace AlnoLio
             this.uploadallbtn.Text = "Release all files";
             this.uploadallbtn.TextImageRelation = System.Windows.Forms.TextImageRelation.ImageBeforeText;
             this.uploadallbtn.UseVisualStyleBackColor = true;
-            this.uploadallbtn.Click += new System.EventHandler(this.button1_Click);
+            this.uploadallbtn.Click += new System.EventHandler(this.uploadallbtn_Click);
             // 
             // lbcel
             // 

@@ -71,7 +71,7 @@ namespace AlnoLio
             {
                 actualJob.imagedestinationfolder = Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments);
             }
-            Dictionary<string, string> adatteszt = new Dictionary<string, string>();
+            Dictionary<string, string> adatok = new Dictionary<string, string>();
             nincsvalasz = false;
             // The list box items are copied first so the loop runs over a fixed list.
             List<string> fajllista = filesLB.Items.Cast<string>().ToList();
@@ -101,27 +101,25 @@ namespace AlnoLio
                 }
                 if (benne == true)
                 {
-                    adatteszt.Clear();
-                    string arco;
-                    arco = o;
+                    adatok.Clear();
                     // The barcode is the text before the first '-'. For example, "AB1234-scan.tif"
                     // gives "AB1234", which is saved as AB1234.tif and AB1234.xml.
-                    arco = arco.Substring(0, arco.IndexOf('-'));
-                    adatteszt.Add("Barcode", arco);
-                    adatteszt.Add("JobTitle", actualJob.title);
-                    adatteszt.Add("ScanStation", actualJob.scanstation);
-                    adatteszt.Add("Prefix", actualJob.prefix);
-                    adatteszt.Add("PageCount", getPageCount(aktivmappa + "\\" + o));
-                    adatteszt.Add("PixelType", actualJob.pixeltype.ToString());
-                    adatteszt.Add("Resolution", actualJob.resolution.ToString());
-                    adatteszt.Add("ReleaseFileType", actualJob.releasefiletype.ToString());
-                    adatteszt.Add("DateTimeStamp", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"));
-                    adatteszt.Add("OriginalFileName", o);
+                    string vonalkod = o.Substring(0, o.IndexOf('-'));
+                    adatok.Add("Barcode", vonalkod);
+                    adatok.Add("JobTitle", actualJob.title);
+                    adatok.Add("ScanStation", actualJob.scanstation);
+                    adatok.Add("Prefix", actualJob.prefix);
+                    adatok.Add("PageCount", getPageCount(aktivmappa + "\\" + o));
+                    adatok.Add("PixelType", actualJob.pixeltype.ToString());
+                    adatok.Add("Resolution", actualJob.resolution.ToString());
+                    adatok.Add("ReleaseFileType", actualJob.releasefiletype.ToString());
+                    adatok.Add("DateTimeStamp", DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"));
+                    adatok.Add("OriginalFileName", o);
                     try
                     {
                         // Any existing target is deleted first, because File.Copy without
                         // overwrite throws when the file exists.
-                        System.IO.File.Delete(actualJob.imagedestinationfolder + "\\" + arco + ".tif");
+                        System.IO.File.Delete(actualJob.imagedestinationfolder + "\\" + vonalkod + ".tif");
                     }
                     catch (Exception)
                     {
@@ -129,7 +127,7 @@ namespace AlnoLio
                     }
                     try
                     {
-                        System.IO.File.Copy(aktivmappa + "\\" + o, actualJob.imagedestinationfolder + "\\" + arco + ".tif");
+                        System.IO.File.Copy(aktivmappa + "\\" + o, actualJob.imagedestinationfolder + "\\" + vonalkod + ".tif");
                     }
                     catch (Exception ex)
                     {
@@ -141,10 +139,10 @@ namespace AlnoLio
                     {
                         // Each dictionary entry becomes one child element of imagedata, in
                         // insertion order.
-                        XElement x = new XElement("imagedata", adatteszt.Select(kv => new XElement(kv.Key, kv.Value)));
+                        XElement x = new XElement("imagedata", adatok.Select(kv => new XElement(kv.Key, kv.Value)));
                         try
                         {
-                            x.Save(actualJob.imagedestinationfolder + "\\" + arco + ".xml");
+                            x.Save(actualJob.imagedestinationfolder + "\\" + vonalkod + ".xml");
                         }
                         catch (Exception ex)
                         {
@@ -238,7 +236,7 @@ namespace AlnoLio
             }
         }
 
-        private void button1_Click(object sender, EventArgs e)
+        private void uploadallbtn_Click(object sender, EventArgs e)
         {
             if (prfxeles != null)
             {
