@@ -676,7 +676,7 @@ namespace TeldaNor
 
                         // OEMVersion 5311 sends every file to table extraction; any other value,
                         // including the default 100, sends it to batch splitting.
-                        if (_oem ==5311)
+                        if (_oem == (int)OcuOEMList.OEM_Market)
                         {
                             k = new Task(
                             () => ProcessTableExtractStart(kep),
@@ -748,7 +748,6 @@ namespace TeldaNor
 
         private void ProcessPdfStart(string _pdffile)
         {
-            string _originalneve = _pdffile;
             ValmeRo.CymemexImageBatchSplitter pcl = new ValmeRo.CymemexImageBatchSplitter( _pdffile, watchpath, celmappa, errormappa, processedmappa, OcuLog, stopkontroll, prefix, _ocrserverhivaspercben!=0, celmappa, _filetorlesnap, licencokes, tif2pdf, _varakozokepekmappa);
             if (pcl != null)
             {
@@ -762,14 +761,13 @@ namespace TeldaNor
             // the file is still in the source folder. The list is shared with the timer thread.
             lock (imagelist)
             {
-                imagelist.RemoveAt(imagelist.IndexOf(_originalneve));
+                imagelist.RemoveAt(imagelist.IndexOf(_pdffile));
             }
         }
 
         private OcuError ProcessTableExtractStart(string _pdffile)
         {
             OcuError _vissza = OcuError.Neutral;
-            string _originalneve = _pdffile;
             CymemexTableExtractor tab = new CymemexTableExtractor();
             if (tab != null)
             {
@@ -778,7 +776,7 @@ namespace TeldaNor
             }
             lock (imagelist)
             {
-                imagelist.RemoveAt(imagelist.IndexOf(_originalneve));
+                imagelist.RemoveAt(imagelist.IndexOf(_pdffile));
             }
 
             return _vissza;
@@ -820,23 +818,21 @@ namespace TeldaNor
             #endregion
         }
 
-        private void AddPdfImage(String file10)
+        private void AddPdfImage(String _fajl)
         {
             // Paths are queued as they were found, so the queue, imagelist and the workers name
             // the file itself. Locked or missing files are not queued and are picked up again on
             // a later scan.
-            string _file_2_lower = file10;
-            
             //érvényes-e a fájl
-            if (_file_2_lower.Length > 0)
+            if (_fajl.Length > 0)
             {
                 //sorba csak akkor rakjuk, ha még nincs benne a sorban és nem dolgozzuk éppen és létezik
                 lock (imagelist)
                 {
-                    if (!kepsor.Contains(_file_2_lower) && !imagelist.Contains(_file_2_lower) && !CymemexCommonUtils.IsFileLocked(_file_2_lower) && File.Exists(_file_2_lower))
+                    if (!kepsor.Contains(_fajl) && !imagelist.Contains(_fajl) && !CymemexCommonUtils.IsFileLocked(_fajl) && File.Exists(_fajl))
                     {
-                        kepsor.Enqueue(_file_2_lower);
-                        OcuLog.Info(langman.GetString("addtoq"), _file_2_lower, kepsor.Count);
+                        kepsor.Enqueue(_fajl);
+                        OcuLog.Info(langman.GetString("addtoq"), _fajl, kepsor.Count);
                     }
                 }
             }
