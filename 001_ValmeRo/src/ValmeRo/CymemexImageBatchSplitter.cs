@@ -480,9 +480,9 @@ internal class CymemexImageBatchSplitter
                         }
                     else if (_tif2pdf)
                         {
-                        MemoryStream ms10 = new MemoryStream();
-                        magiccollectio.Write(ms10);
-                        PdfDocument magickpdf = PdfReader.Open(ms10);
+                        MemoryStream ms = new MemoryStream();
+                        magiccollectio.Write(ms);
+                        PdfDocument magickpdf = PdfReader.Open(ms);
                         magickpdf.Version = 14;
                         magickpdf.Info.Title = Path.GetFileName(_sourcepdffile);
                         magickpdf.Info.Keywords = reszek[i].vonalkod;
@@ -500,7 +500,7 @@ internal class CymemexImageBatchSplitter
                                     _lokallog.Error("Temporary saving (IM) error. File: {0} (Message: {1})", hova, ex.ToString());
                                 }
                             }
-                        ms10.Dispose();
+                        ms.Dispose();
                         magickpdf.Close();
                         magickpdf.Dispose();
                         }

@@ -806,12 +806,12 @@ namespace TeldaNor
 
             // The scan covers all subfolders of the source folder. Paths containing "__archive__"
             // in any letter case are skipped.
-            List<string> list1 = System.IO.Directory.GetFiles(watchpath, "*.*", System.IO.SearchOption.AllDirectories).Where(s => IsSupportedFile(s)).ToList();
-            foreach (var file10 in list1)
+            List<string> fajlok = System.IO.Directory.GetFiles(watchpath, "*.*", System.IO.SearchOption.AllDirectories).Where(s => IsSupportedFile(s)).ToList();
+            foreach (var fajl in fajlok)
             {
-                if (!file10.ToLower().Contains("__archive__"))
+                if (!fajl.ToLower().Contains("__archive__"))
                 {
-                    AddPdfImage(file10);
+                    AddPdfImage(fajl);
                 }
             }
 
