@@ -393,8 +393,7 @@ private bool OpenDeviceManager()
                     { System.Windows.Forms.MessageBox.Show("The selected scanner driver doesn't support TIFF format.", "Error", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Hand); }
 
                     try
-                    { _currentDevice.SetResolution(_aktjob.resolution, _aktjob.resolution);
- }
+                    { _currentDevice.SetResolution(_aktjob.resolution, _aktjob.resolution); }
                     catch(Exception)
                     {   System.Windows.Forms.MessageBox.Show("Couldn't set scanner resolution.", "Error", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Hand);  }
 
